@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Output end of a level block.
+/// </summary>
+public class LevelBlockOutput : BlockConnector
+{
+}
