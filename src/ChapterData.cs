@@ -22,7 +22,7 @@ public class ChapterData
 
 	}
 
-    public MapZone GetMapZone(int x, int y, bool createIfNeeded)
+    public MapZone GetMapZone(int x, int y, bool createIfNeeded = false)
     {
         for (int i = 0; i < mapZones.Count; i++)
         {

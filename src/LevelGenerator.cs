@@ -345,7 +345,7 @@ public class LevelGenerator
 
 		int layerSize = layers.Count;
 		// Lower performance profiles draw at most two layers and get the flat quad below instead.
-		if (GameManager.performanceProfile < PerformanceProfile.Full)
+		if (GameManager.performanceProfile < PerformanceProfile.HiEnd)
 		{
 			// only two layers
 			layerSize = Mathf.Min(layerSize, 2);
@@ -440,7 +440,7 @@ public class LevelGenerator
 		
 		}
 	
-		if (GameManager.performanceProfile < PerformanceProfile.Full)
+		if (GameManager.performanceProfile < PerformanceProfile.HiEnd)
 		{
 			// add a flat background
 			GameObject quad = new GameObject("Vista background");

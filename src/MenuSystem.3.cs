@@ -346,7 +346,6 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		StartCoroutine(UpdateEndlessUIFunc(newState));
 	}
 	
-	Dictionary<string, Texture> m_fbTextureCache = new Dictionary<string, Texture>();
 
 	System.Collections.IEnumerator UpdateEndlessUIFunc(GameState newState)
 	{

@@ -575,7 +575,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 
 		ZoneState zs = profile.GetZoneState( gameManager.currentChapter, mz.x, mz.y );
 
-		bool hasToken = ((mz.flags & MapZone.Flags.HasTokens) != 0);
+		bool hasToken = ((mz.flags & (int)MapZoneFlags.Token) != 0);
 
 		// Choose prefabs
 		Transform prefabExtra = null;
@@ -590,7 +590,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 			prefabExtra = m_mapMenuAssets.m_mapExitPrefab;
         else if (mz.type == MapZoneType.Start)
             prefabExtra = m_mapMenuAssets.m_mapStartPrefab;
-		else if (mz.difficulty == MapZoneDifficulty.Standard)
+		else if (mz.difficulty == MapZoneDifficulty.Normal)
 			prefabExtra = m_mapMenuAssets.m_mapNormalPrefab;
 		else if (mz.difficulty == MapZoneDifficulty.Hard)
 			prefabExtra = m_mapMenuAssets.m_mapHardPrefab;

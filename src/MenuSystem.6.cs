@@ -131,7 +131,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		}
 		
 		string shopDescString = se.desc;
-		if (se.type == ShopEntry.ItemType.Upgrade && upgradeState)
+		if (se.type == ShopEntry.ItemType.Normal && upgradeState)
 		{
 			int level = profile.GetItemLevel(se.id);
 

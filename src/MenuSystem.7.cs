@@ -26,7 +26,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
         shieldCur++;
       }
     }
-    if (gameManager.lastHitpointTarget == HitpointTarget.Hitpoints) {
+    if (gameManager.lastHitpointTarget == HitpointTarget.Default) {
       if (time > durationHitpoints) {
         lostAlpha = 1f - (time - durationHitpoints);
       }
@@ -176,16 +176,6 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     yield return null;
   }
 
-  protected class ObjectiveContainer {
-    public UILabel label;
-    public UILabel labelSecondary;
-    public Transform starMarker;
-    public Transform starSpawn;
-    public GameObject bonus;
-    public GameObject newRecord;
-    public GameObject checkSpawn;
-  }
-  
   internal void AddPopupNotification(string p) {
     m_popupNotificationQueue.Add(new NotificationEntry(GameManager.Notification.None, string.Empty, p));
   }
@@ -271,7 +261,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
         foreach (MapZone zone in currentChapterData.mapZones) {
           // Picks key-gated special zones that are still visible but locked. The keys group is
           // added after the count check, so it alone cannot start this phase.
-          if (zone.type == MapZoneType.Standard || zone.keysNeeded == 0) {
+          if (zone.type == MapZoneType.Normal || zone.keysNeeded == 0) {
             continue;
           }
           ZoneState zoneState = profile.GetZoneState(1, zone);
@@ -292,11 +282,11 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
         foreach (MapZone zone in currentChapterData.mapZones) {
           // Keeps token zones already past Visible, plus any non-standard Finish zone. At least
           // two hex targets are required before the fuel group is appended.
-          if (zone.type == MapZoneType.Standard || (!zone.token && zone.type != MapZoneType.Finish)) {
+          if (zone.type == MapZoneType.Normal || (!zone.token && zone.type != MapZoneType.Finish)) {
             continue;
           }
           ZoneState zoneState = profile.GetZoneState(1, zone);
-          if (zone.token && zoneState.level <= ZoneStateLevel.Visible) {
+          if (zone.token && zoneState.level <= ZoneStateLevel.VisibleAndLocked) {
             continue;
           }
           MapHex zoneHex = MapZoneToMapHex(zone);

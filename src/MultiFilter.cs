@@ -34,7 +34,7 @@ public class MultiFilter : JALTAVELMonoBehaviour {
         if (GameManager.performanceProfile == PerformanceProfile.LowEnd && !m_performanceLowEnd) failed = true;
         if (GameManager.performanceProfile == PerformanceProfile.Normal && !m_performanceNormal) failed = true;
         if (GameManager.performanceProfile == PerformanceProfile.HiEnd && !m_performanceHiEnd) failed = true;
-        if (!BuildConfig.Android && !m_android) failed = true;
+        if (Application.platform != RuntimePlatform.Android && !m_android) failed = true;
 
         if (m_requireFlags != null)
             foreach (string flag in m_requireFlags)

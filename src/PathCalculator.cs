@@ -15,7 +15,7 @@ public class PathCalculator
         foreach (MapZone mz in cd.mapZones)
         {
             ZoneState zs = profile.GetZoneState(chapter, mz.x, mz.y);
-            if (mz.type == MapZoneType.Empty || zs.level < ZoneStateLevel.VisibleAndUnlocked)
+            if (mz.type == MapZoneType.None || zs.level < ZoneStateLevel.VisibleAndUnlocked)
                 continue;
 
             // Route nodes are the start, the finish and every unlocked token zone.

@@ -506,7 +506,7 @@ public class Profile
 								// if an older version, all bets are off
 								if (version < 16) {
 										if (level == 1)
-												level = (int)ZoneStateLevel.Unlocked;
+												level = (int)ZoneStateLevel.VisibleAndUnlocked;
 										else if (level == 2)
 												level = (int)ZoneStateLevel.Completed;
 								}
@@ -1253,7 +1253,7 @@ public class Profile
 			foreach(MapZone mz in cd.mapZones)
 			{
 				// Empty tiles are left out of both counts.
-				if(mz.type == MapTileType.None)
+				if(mz.type == MapZoneType.None)
 					continue;
 
 				total_zonestates ++;

@@ -12,5 +12,7 @@ public enum ShopItemAvailability {
 	UPGRADE_CANNOT_AFFORD = 4,	// Not enough cash to upgrade the item but the item can be upgraded
 	MAXED_OUT = 5,				// Item cannot be upgraded
 	CAN_BE_ACTIVATED = 6,		// Item is a one-time-use-per-level powerup that can be activated
-	IS_ACTIVE = 7				// Item is a one-time-use-per-level powerup that is active
+	IS_ACTIVE = 7,				// Item is a one-time-use-per-level powerup that is active
+	SELECTED_SKIN = 8,			// Owned activable item that is the active one
+	PURCHASED_SKIN = 9			// Owned activable item that is not active
 }

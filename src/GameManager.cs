@@ -1,0 +1,289 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Owns the profile, the data, the session, the shop and the menus, and runs the game-state
+/// machine. Created once by GetInstance (Bootstrap calls it) and kept for the whole run.
+/// </summary>
+public partial class GameManager : MonoBehaviour
+{
+	public enum Notification
+	{
+		None,
+		BoostFailed,
+		BoostPlatformFailed,
+		BoostPlatformUsed,
+		BoostSaviourUsed,
+		BoostStarted,
+		DiamondCollected,
+		EndlessFriendsUpdated,
+		EndlessLeaderboardsUpdated,
+		GameServiceSignedIn,
+		GameServiceSignedOut,
+		GemMagnetActivated,
+		GemMagnetDepleted,
+		GemsReceived,
+		KeyCollected,
+		MultiplierIncreased,
+		QuickBoostActivated,
+		QuickBoostDepleted,
+		ShieldDepleted,
+		TokenCollected,
+		TutorialTouchHide,
+		TutorialTouchPrepare,
+		TutorialTouchShow,
+		TutorialTouchShowHold
+	}
+
+	public delegate void GameStateChanged(GameState oldState, GameState newState);
+	public delegate void NotificationHandler(Notification notification);
+	public delegate void CrystalStrideEnded(int value, int profit, Vector3 pos, bool perfectStride);
+
+	public event GameStateChanged onGameStateChanged;
+	public event NotificationHandler onNotification;
+	public event CrystalStrideEnded onCrystalStrideEnded;
+
+	static GameManager s_instance;
+
+	/// <summary>
+	/// Set by the device check at start; the filters and the level generator read it.
+	/// </summary>
+	public static PerformanceProfile performanceProfile = PerformanceProfile.Normal;
+
+	/// <summary>
+	/// Seconds the intro plays on the first start before the main menu follows.
+	/// </summary>
+	public float m_introDuration = 5f;
+	public float m_splashDuration = 3f;
+	float m_introStarted;
+
+	public GameData m_gameData;
+	public LocaleData m_localeData;
+	public Profile m_profile;
+	public GameSession m_session;
+	public MenuSystem menuSystem;
+	public Transform _mainMenuCamera;
+	public FollowingCamera _followingCamera;
+	public Transform _temporaryContainer;
+
+	public int eulaPage;
+	public GameState _gameState = GameState.None;
+	public GameState pendingGameState = GameState.None;
+	Stack<GameState> m_previousGameStates = new Stack<GameState>();
+	List<string> m_dynamicFlags = new List<string>();
+
+	// fade: 1 is the scene fully shown, 0 is black; fadeDir moves it and returns to 0 when done
+	public float fadeAlpha = 1;
+	public int fadeDir = 0;
+	float m_fadeOutTime = 0.25f;
+	float m_fadeInTime = 0.25f;
+	const float DEFAULT_FADE_TIME = 0.25f;
+
+	public static GameManager instance
+	{
+		get { return s_instance; }
+	}
+
+	public static GameManager GetInstance()
+	{
+		if (s_instance == null)
+		{
+			GameObject go = new GameObject("GameManager");
+			DontDestroyOnLoad(go);
+			go.AddComponent<GameManager>();
+		}
+		return s_instance;
+	}
+
+	public GameData gameData
+	{
+		get { return m_gameData; }
+	}
+
+	public float brightness
+	{
+		get { return fadeAlpha; }
+	}
+
+	void Awake()
+	{
+		s_instance = this;
+		Debug.Log("GameManager starting");
+
+		m_gameData = Resources.Load("GameData") as GameData;
+		m_localeData = Resources.Load("LocaleData") as LocaleData;
+		new Locale().Init(m_localeData, Application.systemLanguage);
+		Debug.Log("Language: " + Locale.GetInstance().currentLanguage.languageName);
+
+		m_profile = Profile.SelectAndLoadProfile();
+		Debug.Log("Profile loaded: " + m_profile.GetString());
+		m_session = new GameSession();
+
+		_temporaryContainer = new GameObject("Temporary").transform;
+		m_chapterMapNode = new GameObject("ChapterMap").transform;
+		JsonUtility.FromJsonOverwrite((Resources.Load("ShopData") as TextAsset).text, gameObject.AddComponent<Shop>());
+		InitSound();
+		InitGameServices();
+
+		// The menu's reference atlases and fonts live in the UI scene; they are set before its Awake.
+		GameObject menu = new GameObject("MenuSystem");
+		menu.SetActive(false);
+		menuSystem = menu.AddComponent<MenuSystem>();
+		menuSystem.m_uiRefAtlases = new UIAtlas[0];
+		menuSystem.m_uiRefFonts = new UIFont[0];
+		menu.SetActive(true);
+	}
+
+	void Start()
+	{
+		// The menu system subscribes to the state changes in its Start, in this same frame, so
+		// the splash is entered from the first Update.
+		pendingGameState = GameState.SplashScreen;
+		fadeAlpha = 0;
+	}
+
+	/// <summary>
+	/// After the splash, the intro on the first start, then the main menu.
+	/// </summary>
+	void UpdateStartup()
+	{
+		if (_gameState == GameState.SplashScreen && pendingGameState == GameState.None && fadeDir == 0
+			&& Time.realtimeSinceStartup - Bootstrap.launchTime >= m_splashDuration)
+		{
+			if (m_profile.kvpInt("introShown") == 0)
+			{
+				m_profile.kvpInt("introShown", 1);
+				m_introStarted = Time.time;
+				SetPendingGameStateWithDefaultFade(GameState.Intro);
+			}
+			else
+			{
+				NotifyGotoMainMenu();
+			}
+		}
+		else if (_gameState == GameState.Intro && pendingGameState == GameState.None && Time.time - m_introStarted >= m_introDuration)
+		{
+			NotifyIntroSkip();
+		}
+	}
+
+	void Update()
+	{
+		UpdateFade();
+		UpdateStartup();
+		UpdateInGame();
+
+		// Changes are saved a second after the profile became dirty, so bursts of changes are written once.
+		if (m_profile.isDirty && Time.time - m_profile.timeBecameDirty > 1f)
+			m_profile.SaveProfile();
+	}
+
+	void OnApplicationQuit()
+	{
+		m_profile.SaveProfile();
+	}
+
+	void UpdateFade()
+	{
+		if (fadeDir < 0)
+		{
+			fadeAlpha -= Time.deltaTime / Mathf.Max(m_fadeOutTime, 0.001f);
+			if (fadeAlpha <= 0) { fadeAlpha = 0; fadeDir = 0; }
+		}
+		else if (fadeDir > 0)
+		{
+			fadeAlpha += Time.deltaTime / Mathf.Max(m_fadeInTime, 0.001f);
+			if (fadeAlpha >= 1) { fadeAlpha = 1; fadeDir = 0; }
+		}
+
+		// A pending state takes over once the screen is black, then the new screen fades in.
+		if (pendingGameState != GameState.None && fadeDir == 0 && fadeAlpha <= 0)
+		{
+			GameState next = pendingGameState;
+			pendingGameState = GameState.None;
+			SetGameState(next);
+			fadeDir = 1;
+		}
+	}
+
+	public void SetFadeTimes(float fadeOut, float fadeIn)
+	{
+		m_fadeOutTime = fadeOut;
+		m_fadeInTime = fadeIn;
+	}
+
+	public void SetGameState(GameState newState)
+	{
+		GameState oldState = _gameState;
+		_gameState = newState;
+		Debug.Log("Game state: " + oldState + " -> " + newState);
+		if (onGameStateChanged != null)
+			onGameStateChanged(oldState, newState);
+	}
+
+	public void SetPendingGameStateWithDefaultFade(GameState newState)
+	{
+		SetFadeTimes(DEFAULT_FADE_TIME, DEFAULT_FADE_TIME);
+		pendingGameState = newState;
+		fadeDir = -1;
+	}
+
+	public void PushPreviousGameState(GameState state)
+	{
+		m_previousGameStates.Push(state);
+	}
+
+	/// <summary>
+	/// The state to go back to from a shop or dialog; the main menu when none was pushed.
+	/// </summary>
+	public GameState PopPreviousGameState()
+	{
+		return m_previousGameStates.Count > 0 ? m_previousGameStates.Pop() : GameState.MainMenu;
+	}
+
+	/// <summary>
+	/// Opens a dialog state, remembering the current one for Back.
+	/// </summary>
+	void ShowDialogState(GameState dialog)
+	{
+		PushPreviousGameState(_gameState);
+		SetPendingGameStateWithDefaultFade(dialog);
+	}
+
+	public void Notify(Notification n)
+	{
+		if (onNotification != null)
+			onNotification(n);
+	}
+
+	void NotifyCrystalStrideEnded(int value, int profit, Vector3 pos, bool perfect)
+	{
+		if (onCrystalStrideEnded != null)
+			onCrystalStrideEnded(value, profit, pos, perfect);
+	}
+
+	public bool HasDynamicFlag(string flag)
+	{
+		return m_dynamicFlags.Contains(flag);
+	}
+
+	/// <summary>
+	/// Opens the EULA screen on one of its pages: 0 the EULA, 1 the privacy policy, 2 the terms.
+	/// </summary>
+	public void NotifyEULA(int page)
+	{
+		eulaPage = page;
+		SetPendingGameStateWithDefaultFade(GameState.EULA);
+	}
+
+	public void NotifyIntroSkip()
+	{
+		NotifyGotoMainMenu();
+	}
+
+	public void NotifyGotoMainMenu()
+	{
+		m_previousGameStates.Clear();
+		SetPendingGameStateWithDefaultFade(GameState.MainMenu);
+	}
+}

@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A fresh run of the game for each test: the stand-in engine reset, a data folder of its own,
+/// the services signed out and unpaid, and the log kept.
+/// </summary>
+public static class Run
+{
+	public static readonly List<string> Log = new List<string>();
+
+	public static void Fresh(string dataPath = null)
+	{
+		Engine.Reset();
+		Application.persistentDataPath = dataPath ?? Directory.CreateTempSubdirectory("game").FullName;
+		Application.systemLanguage = SystemLanguage.English;
+		PlayGameServices.Reset();
+		GoogleIAB.Reset();
+		FacebookStandIn.Reset();
+		Log.Clear();
+		Debug.onLog = Log.Add;
+	}
+
+	public static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+			Engine.Step();
+	}
+
+	/// <summary>Runs frames until the game settles in a state (nothing pending, no fade).</summary>
+	public static GameManager Settle(int max = 600)
+	{
+		for (int i = 0; i < max; i++)
+		{
+			Engine.Step();
+			GameManager gm = GameManager.instance;
+			if (gm != null && gm.pendingGameState == GameState.None && gm.fadeDir == 0 && gm._gameState != GameState.None
+				&& gm._gameState != GameState.SplashScreen && gm._gameState != GameState.Loading && gm._gameState != GameState.Starting)
+				return gm;
+		}
+		return GameManager.instance;
+	}
+
+	/// <summary>Starts the game as the player does, from Bootstrap, and waits for the main menu.</summary>
+	public static GameManager Start()
+	{
+		new GameObject("Bootstrap").AddComponent<Bootstrap>();
+		GameManager gm = Settle();
+		while (gm._gameState == GameState.Intro)
+			gm = Settle();
+		return gm;
+	}
+
+	public static void Click(string button, string param = null, Object item = null)
+	{
+		GameManager.instance.menuSystem.UIEvent(button, param, item, null);
+	}
+
+	public static T Field<T>(object o, string name)
+	{
+		return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+	}
+
+	public static void SetField(object o, string name, object value)
+	{
+		o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+	}
+}

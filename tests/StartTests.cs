@@ -1,0 +1,25 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+	[Fact]
+	public void BootstrapReachesTheMainMenuWithTheProfileSavedForTheNextStart()
+	{
+		Run.Fresh();
+		GameManager gm = Run.Start();
+
+		Assert.Equal(GameState.MainMenu, gm._gameState);
+		Assert.Contains("Game state: SplashScreen -> Intro", Run.Log);
+		Assert.Contains("Language: English", Run.Log);
+		Run.Frames(60);
+		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "local_profile.dat")));
+
+		// the next start finds the profile: the intro is not shown again
+		Run.Fresh(Application.persistentDataPath);
+		gm = Run.Start();
+		Assert.Contains("Using local profile, no reloading", Run.Log);
+		Assert.Contains("Game state: SplashScreen -> MainMenu", Run.Log);
+	}
+}
