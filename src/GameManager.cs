@@ -1,4 +1,5 @@
 using UnityEngine;
+using System;
 using System.Collections.Generic;
 
 /// <summary>
@@ -217,8 +218,14 @@ public partial class GameManager : MonoBehaviour
 		GameState oldState = _gameState;
 		_gameState = newState;
 		Debug.Log("Game state: " + oldState + " -> " + newState);
+		// A listener that fails (a screen whose scene objects are missing) is logged, and the
+		// others and the state machine go on.
 		if (onGameStateChanged != null)
-			onGameStateChanged(oldState, newState);
+			foreach (GameStateChanged handler in onGameStateChanged.GetInvocationList())
+			{
+				try { handler(oldState, newState); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
 	}
 
 	public void SetPendingGameStateWithDefaultFade(GameState newState)

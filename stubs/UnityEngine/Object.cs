@@ -37,19 +37,24 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type t) { Object[] all = FindObjectsOfType(t); return all.Length > 0 ? all[0] : null; }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object[] FindObjectsOfType(Type t)
+		public static Object[] FindObjectsOfType(Type t) { return Find(t, false); }
+
+		/// <summary>Every object of a type, as an array of that type; inactive ones too when asked.</summary>
+		internal static Object[] Find(Type t, bool includeInactive)
 		{
 			List<Object> found = new List<Object>();
 			foreach (GameObject go in Engine.Objects)
 			{
-				if (!go.activeInHierarchy) continue;
+				if (!includeInactive && !go.activeInHierarchy) continue;
 				if (t.IsInstanceOfType(go)) found.Add(go);
 				foreach (Component c in go.m_components)
-					if (t.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled)) found.Add(c);
+					if (t.IsInstanceOfType(c) && !c.m_destroyed && (includeInactive || !(c is Behaviour) || ((Behaviour)c).enabled)) found.Add(c);
 			}
-			return found.ToArray();
+			Object[] result = (Object[])Array.CreateInstance(t, found.Count);
+			found.CopyTo(result);
+			return result;
 		}
-		public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
+		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
 	}
 
 	public sealed class GameObject : Object

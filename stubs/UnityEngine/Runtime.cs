@@ -202,7 +202,7 @@ namespace UnityEngine
 
 		internal static JsonDocument Parse(string json) { return JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }); }
 
-		public static Object[] FindObjectsOfTypeAll(Type t) { return Object.FindObjectsOfType(t); }
+		public static Object[] FindObjectsOfTypeAll(Type t) { return Object.Find(t, true); }
 		public static void UnloadUnusedAssets() { }
 		internal static void Unload() { s_loaded.Clear(); }
 	}
