@@ -23,7 +23,9 @@ public static class Run
 		GoogleIAB.Reset();
 		FacebookStandIn.Reset();
 		Log.Clear();
-		Debug.onLog = Log.Add;
+		// TEST_LOG names a file that gets the log too, for reading a failing run
+		string file = System.Environment.GetEnvironmentVariable("TEST_LOG");
+		Debug.onLog = file == null ? (System.Action<string>)Log.Add : s => { Log.Add(s); File.AppendAllText(file, s + "\n"); };
 	}
 
 	public static void Frames(int n)

@@ -40,4 +40,70 @@ public class ZoneTests
 		Assert.Equal(1, gm.m_profile.crystals);
 		Assert.Equal(ZoneStateLevel.VisibleAndUnlocked, gm.m_profile.GetZoneState(1, 1, 0).level);
 	}
+
+	[Fact]
+	public void DamageTakesShieldsThenHitpointsUntilDeathAndAResurrectRevives()
+	{
+		ChapterScene scene;
+		GameManager gm = StartZone(out scene);
+		gm.m_profile.shields = 1;
+
+		scene.Touch("Spikes", "OnTriggerStay");
+		Assert.Equal(HitpointTarget.Shield, gm.lastHitpointTarget);
+		Assert.Equal(3, gm.m_session.m_hitpoints);
+		scene.Touch("Spikes", "OnTriggerStay");
+		Assert.Equal(0, gm.m_profile.shields);
+		Run.Frames(20);
+		for (int i = 0; i < 3; i++)
+		{
+			scene.Touch("Spikes", "OnTriggerStay");
+			Run.Frames(5);
+		}
+		Assert.Equal(0, gm.m_session.m_hitpoints);
+		Assert.False(gm.ObjectivePossible(Objective.DoNotTouchOil));
+		Run.Frames(60);
+		Assert.Equal(GameState.Dead, gm._gameState);
+
+		Run.Click("ButtonResurrect");
+		Run.Settle();
+		Assert.Equal(GameState.NotEnoughResurrects, gm._gameState);
+		Run.Click("ButtonBack");
+		Run.Settle();
+		Assert.Equal(GameState.Dead, gm._gameState);
+
+		gm.m_profile.resurrects = 1;
+		Run.Click("ButtonResurrect");
+		Assert.Equal(GameState.Running, gm._gameState);
+		Assert.Equal(3, gm.m_session.m_hitpoints);
+		Assert.Equal(0, gm.m_profile.resurrects);
+		Assert.False(scene.character.isDead);
+	}
+
+	[Fact]
+	public void PauseResumesRestartsAndLeavesTheZone()
+	{
+		ChapterScene scene;
+		GameManager gm = StartZone(out scene);
+		Run.Click("ButtonPause");
+		Assert.Equal(GameState.Paused, gm._gameState);
+		Assert.Equal(0f, Time.timeScale);
+		Run.Click("ButtonBack");
+		Assert.Equal(GameState.Running, gm._gameState);
+		Assert.Equal(1f, Time.timeScale);
+
+		scene.Touch("Crystal");
+		Run.Click("ButtonPause");
+		Run.Click("ButtonRestartZone");
+		gm = Run.Settle();
+		Run.Frames(40);
+		Assert.Equal(GameState.Running, gm._gameState);
+		Assert.Equal(0, gm.m_session.m_crystalsCollected);
+		Assert.True(GameObject.Find("Crystal").activeSelf);
+
+		Run.Click("ButtonPause");
+		Run.Click("ButtonExitZone");
+		Run.Settle();
+		Assert.Equal(GameState.ZoneSelection, gm._gameState);
+		Assert.Null(GameObject.Find("Crystal"));
+	}
 }
