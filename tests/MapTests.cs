@@ -1,0 +1,95 @@
+using UnityEngine;
+using Xunit;
+
+public class MapTests
+{
+	static GameManager OnTheMap()
+	{
+		Run.Fresh();
+		GameManager gm = Run.Start();
+		Run.Click("ButtonChapterMenu");
+		Run.Settle();
+		Run.Click("ButtonChapter", "2");
+		Run.Settle();
+		Assert.Equal(GameState.ChapterSelection, gm._gameState);
+		Run.Click("ButtonChapter", "1");
+		Run.Settle();
+		Assert.Equal(GameState.ZoneSelection, gm._gameState);
+		return gm;
+	}
+
+	static void SetZone(Profile p, int x, int y, ZoneStateLevel level, float time = 0, int starflags = 0, bool token = false)
+	{
+		ZoneState zs = p.GetZoneState(1, x, y);
+		zs.level = level;
+		zs.time = time;
+		zs.starflags = starflags;
+		zs.tokenCollected = token;
+		p.SetZoneState(zs);
+	}
+
+	[Fact]
+	public void AZoneIsUnlockedWithKeysAndStartedFromTheMap()
+	{
+		GameManager gm = OnTheMap();
+		Assert.Equal(1, gm.currentChapter);
+		Assert.Equal(ZoneStateLevel.VisibleAndUnlocked, gm.m_profile.GetZoneState(1, 0, 0).level);
+
+		MapZone locked = gm._chapterData.GetMapZone(1, 1);
+		SetZone(gm.m_profile, 1, 1, ZoneStateLevel.VisibleAndLocked);
+		gm.m_profile.keys = 1;
+		Run.SetField(gm.menuSystem, "m_selectedMapZone", locked);
+		Run.Click("ButtonPlay");
+		Run.Click("ButtonUnlock");
+		Run.Settle();
+		Assert.Equal(GameState.NotEnoughKeys, gm._gameState);
+		Assert.Equal(1, gm.m_profile.keys);
+		Run.Click("ButtonBack");
+		Run.Settle();
+		Assert.Equal(GameState.ZoneSelection, gm._gameState);
+
+		gm.m_profile.keys = 3;
+		Assert.True(gm.UnlockZone(locked));
+		Assert.Equal(1, gm.m_profile.keys);
+		Assert.Equal(ZoneStateLevel.VisibleAndUnlocked, gm.m_profile.GetZoneState(1, 1, 1).level);
+		Assert.Contains(locked, gm.unlockedZones);
+
+		new ChapterScene();
+		Run.Click("ButtonPlay");
+		Run.Settle();
+		Assert.Equal(GameState.Prestart, gm._gameState);
+		Run.Click("ButtonPlay");
+		Run.Settle();
+		Run.Frames(40);
+		Assert.Equal(GameState.Running, gm._gameState);
+		Assert.Same(locked, gm.currentMapZone);
+	}
+
+	[Fact]
+	public void TheFinishWaitsForTheTokensAndTheChapterShowsStarsAndItsBestRouteTime()
+	{
+		GameManager gm = OnTheMap();
+		Profile p = gm.m_profile;
+		MapZone finish = gm._chapterData.GetMapZone(1, 2);
+		SetZone(p, 0, 0, ZoneStateLevel.Completed, 10, MapZone.ObjectiveFlag(Objective.ReachGoal) | MapZone.ObjectiveFlag(Objective.UnderParTime));
+		SetZone(p, 1, 0, ZoneStateLevel.Completed, 20);
+		SetZone(p, 2, 0, ZoneStateLevel.Completed, 30);
+		SetZone(p, 0, 1, ZoneStateLevel.Completed, 40);
+		SetZone(p, 1, 2, ZoneStateLevel.VisibleAndUnlocked, 50);
+		Assert.False(gm.IsZonePlayable(finish));
+		Run.SetField(gm.menuSystem, "m_selectedMapZone", finish);
+		Run.Click("ButtonPlay");
+		Run.Settle();
+		Assert.Equal(GameState.NotEnoughTokens, gm._gameState);
+
+		SetZone(p, 2, 0, ZoneStateLevel.Completed, 30, 0, true);
+		Assert.True(gm.IsZonePlayable(finish));
+
+		int stars, maxStars;
+		gm.GetChapterStars(1, out stars, out maxStars);
+		Assert.Equal(2, stars);
+		Assert.Equal(18, maxStars);
+		// start, (1,0) to the token, back through (1,0) and (0,1) to the finish
+		Assert.Equal(10 + 20 + 30 + 20 + 40 + 50, gm.CalculateOptimalPaths(1, true));
+	}
+}
