@@ -219,7 +219,7 @@ public partial class GameManager : MonoBehaviour
 		_gameState = newState;
 		Debug.Log("Game state: " + oldState + " -> " + newState);
 		// A listener that fails (a screen whose scene objects are missing) is logged, and the
-		// others and the state machine go on.
+		// others and the state machine go on; the same for notifications.
 		if (onGameStateChanged != null)
 			foreach (GameStateChanged handler in onGameStateChanged.GetInvocationList())
 			{
@@ -260,7 +260,11 @@ public partial class GameManager : MonoBehaviour
 	public void Notify(Notification n)
 	{
 		if (onNotification != null)
-			onNotification(n);
+			foreach (NotificationHandler handler in onNotification.GetInvocationList())
+			{
+				try { handler(n); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
 	}
 
 	void NotifyCrystalStrideEnded(int value, int profit, Vector3 pos, bool perfect)
