@@ -70,10 +70,11 @@ public class ChapterGenerator {
 		// generated layout.
 		SimpleRandom.seed = seed;
 
-		// The background and scene are taken from a randomly chosen visible chapter.
+		// The background and scene are taken from a randomly chosen visible chapter; chapters are
+		// numbered from 1.
 		int randomIndex = SimpleRandom.valueInt % gd.GetVisibleChapterCount();
 
-		ChapterData cd = gd.GetChapterData_(randomIndex);
+		ChapterData cd = gd.GetChapterData_(randomIndex + 1);
 
 		List<string> zoneIds = cd.GetZoneIds();
 
