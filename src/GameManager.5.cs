@@ -323,6 +323,11 @@ public partial class GameManager : MonoBehaviour
 		PlayGameServices.authenticationEvent += OnGameServiceAuthenticated;
 	}
 
+	void OnDestroy()
+	{
+		PlayGameServices.authenticationEvent -= OnGameServiceAuthenticated;
+	}
+
 	void OnGameServiceAuthenticated(bool signedIn)
 	{
 		GPGSsignedIn = signedIn;

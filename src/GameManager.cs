@@ -47,7 +47,8 @@ public partial class GameManager : MonoBehaviour
 	static GameManager s_instance;
 
 	/// <summary>
-	/// Set by the device check at start; the filters and the level generator read it.
+	/// How much the device can show; the filters and the level generator read it, the settings
+	/// switch it.
 	/// </summary>
 	public static PerformanceProfile performanceProfile = PerformanceProfile.Normal;
 
@@ -133,12 +134,13 @@ public partial class GameManager : MonoBehaviour
 		menuSystem.m_uiRefAtlases = new UIAtlas[0];
 		menuSystem.m_uiRefFonts = new UIFont[0];
 		menu.SetActive(true);
+		menuSystem.EnsureUI();
 	}
 
 	void Start()
 	{
-		// The menu system subscribes to the state changes in its Start, in this same frame, so
-		// the splash is entered from the first Update.
+		// The menu system subscribes to the state changes in its Start, in this same frame, and
+		// its UI scene is in by then, so the splash is entered from the first Update.
 		pendingGameState = GameState.SplashScreen;
 		fadeAlpha = 0;
 	}

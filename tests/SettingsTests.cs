@@ -1,0 +1,93 @@
+using UnityEngine;
+using Xunit;
+
+public class SettingsTests
+{
+	static GameManager InSettings()
+	{
+		Run.Fresh();
+		UIScene.Build("Panel Settings", "Label Music", "Label Effect", "Label Developer", "Label Performance", "Label Force Ads",
+			"Slider Music Volume", "Slider Effect Volume", "ButtonSettings", "ButtonDeveloper", "DEV Unlock");
+		GameManager gm = Run.Start();
+		UIScene.Click("ButtonSettings");
+		Run.Settle();
+		Assert.Equal(GameState.Settings, gm._gameState);
+		return gm;
+	}
+
+	[Fact]
+	public void TheEffectsVolumeSliderIsSavedAndApplied()
+	{
+		GameManager gm = InSettings();
+		GameObject.Find("UIScene/Slider Effect Volume").GetComponent<UISlider>().sliderValue = 0.5f;
+		Assert.Equal(5, gm.m_profile.volumeSfxRaw);
+		Assert.Equal("Effects: 5", GameObject.Find("UIScene/Label Effect").GetComponent<UILabel>().text);
+		Assert.Equal(0.5f, gm.GetComponents<AudioSource>()[1].volume);
+
+		Run.Frames(60);
+		Run.Fresh(Application.persistentDataPath);
+		gm = Run.Start();
+		Assert.Equal(5, gm.m_profile.volumeSfxRaw);
+		Assert.Equal(0.5f, gm.GetComponents<AudioSource>()[1].volume);
+	}
+
+	[Fact]
+	public void DeveloperModeShowsTheDevButtonsAndGodModeKeepsTheHitpoints()
+	{
+		GameManager gm = InSettings();
+		GameObject dev = GameObject.Find("UIScene/DEV Unlock");
+		Assert.Null(dev);
+		UIScene.Click("ButtonDeveloper");
+		Assert.True(gm.m_profile.developerMode);
+		Run.Click("ButtonBack");
+		Run.Settle();
+		Assert.NotNull(GameObject.Find("UIScene/DEV Unlock"));
+
+		ChapterScene scene = new ChapterScene();
+		Run.Click("ButtonChapterMenu");
+		Run.Settle();
+		Run.Click("ButtonChapter", "1");
+		Run.Settle();
+		gm.currentMapZone = gm._chapterData.GetMapZone(0, 0);
+		gm.NotifyConfirmPrestart();
+		Run.Settle();
+		Run.Frames(40);
+		gm.ToggleGodMode();
+		scene.Touch("Spikes", "OnTriggerStay");
+		Assert.Equal(3, gm.m_session.m_hitpoints);
+		Assert.True(gm.m_session.m_damageTaken);
+	}
+
+	[Fact]
+	public void ResetGameWipesTheProfileAndQuitAsksFirst()
+	{
+		Run.Fresh();
+		GameManager gm = Run.Start();
+		gm.m_profile.crystals = 50;
+		Run.Click("ButtonSettings");
+		Run.Settle();
+		Run.Click("ButtonResetGame");
+		Run.Settle();
+		Run.Click("ButtonDialogNo");
+		Run.Settle();
+		Assert.Equal(GameState.Settings, gm._gameState);
+		Assert.Equal(50, gm.m_profile.crystals);
+		Run.Click("ButtonResetGame");
+		Run.Settle();
+		Run.Click("ButtonDialogYes");
+		Run.Settle();
+		Assert.Equal(GameState.MainMenu, gm._gameState);
+		Assert.Equal(0, gm.m_profile.crystals);
+
+		Run.Click("ButtonBack");
+		Run.Settle();
+		Assert.Equal(GameState.DialogQuitGame, gm._gameState);
+		Run.Click("ButtonDialogNo");
+		Run.Settle();
+		Assert.Equal(GameState.MainMenu, gm._gameState);
+		Run.Click("ButtonBack");
+		Run.Settle();
+		Run.Click("ButtonDialogYes");
+		Assert.True(Application.quitRequested);
+	}
+}
