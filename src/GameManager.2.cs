@@ -736,7 +736,7 @@ public partial class GameManager : MonoBehaviour
 	public string GetObjectiveText(Objective ob, MapZone mz)
 	{
 		if (ob == Objective.UnderParTime)
-			return Locale.GetInstance().GetText("ID_OBJECTIVE_" + ob.ToString().ToUpper(), JALTAVELUtility.FormatTime2(mz.parTimeCached));
+			return Locale.GetInstance().GetText("ID_OBJECTIVE_" + ob.ToString().ToUpper(), JALTAVELUtility.FormatTime1(mz.parTimeCached));
 		return Locale.GetInstance().GetText("ID_OBJECTIVE_" + ob.ToString().ToUpper());
 	}
 
@@ -755,7 +755,7 @@ public partial class GameManager : MonoBehaviour
 		case Objective.CollectGems_90:
 			return m_session.m_crystalsCollected + "/" + m_session.m_maxCrystals;
 		case Objective.UnderParTime:
-			return JALTAVELUtility.FormatTime2(m_session.m_gameTime);
+			return JALTAVELUtility.FormatTime1(m_session.m_gameTime);
 		}
 		isCheckType = true;
 		return string.Empty;
