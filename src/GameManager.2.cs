@@ -362,8 +362,8 @@ public partial class GameManager : MonoBehaviour
 		int next = levels.IndexOf(s.m_currentBoostLevel) + 1;
 		if (next <= 0 || next >= levels.Count)
 			return;
-		// the multiplier item caps how high the boost may climb
-		if (levels[next].level > m_profile.GetCrystalBoostMultiplier() + 1)
+		// the multiplier item's level caps how high the boost may climb
+		if (levels[next].level > m_profile.GetCrystalBoostMultiplier())
 			return;
 		if (s.m_crystalBoostComboCount >= levels[next].threshold)
 		{

@@ -106,4 +106,45 @@ public class ZoneTests
 		Assert.Equal(GameState.ZoneSelection, gm._gameState);
 		Assert.Null(GameObject.Find("Crystal"));
 	}
+
+	static void Collect(GameManager gm, int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			Crystal c = new GameObject("Gem", typeof(Crystal)).GetComponent<Crystal>();
+			c.m_value = 1;
+			gm.NotifyCollectibleCollected(c);
+		}
+	}
+
+	[Fact]
+	public void CrystalsFillTheBoostWhoseMultiplierClimbsAndWhoseStrideEndsInAFumble()
+	{
+		ChapterScene scene;
+		GameManager gm = StartZone(out scene);
+		gm.m_profile.SetItemLevelActual("CRYSTAL_MULTIPLIER_LEVEL", 2);
+		int strideValue = -1;
+		gm.onCrystalStrideEnded += (value, profit, pos, perfect) => strideValue = value;
+
+		Collect(gm, 7);
+		Run.Frames(1);
+		Assert.False(gm.isCrystalBoostActive);
+		Collect(gm, 1);
+		Run.Frames(1);
+		Assert.True(gm.isCrystalBoostActive);
+		Assert.Equal(1, gm.crystalBoostMultiplier);
+
+		Collect(gm, 10);
+		Assert.Equal(2, gm.crystalBoostMultiplier);
+		Collect(gm, 20);
+		Assert.Equal(2, gm.crystalBoostMultiplier);
+		Assert.Equal(8 + 10 + 2 * 20, gm.m_session.m_crystalProfit);
+		Assert.True(gm.ObjectivePossible(Objective.DoNotFumble));
+
+		Run.Frames(60);
+		Assert.False(gm.isCrystalBoostActive);
+		Assert.Equal(30, strideValue);
+		Assert.False(gm.ObjectivePossible(Objective.DoNotFumble));
+		Assert.Equal(38, gm.m_session.m_crystalsCollected);
+	}
 }
