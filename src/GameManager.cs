@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 /// <summary>
 /// Owns the profile, the data, the session, the shop and the menus, and runs the game-state
@@ -220,14 +221,22 @@ public partial class GameManager : MonoBehaviour
 		GameState oldState = _gameState;
 		_gameState = newState;
 		Debug.Log("Game state: " + oldState + " -> " + newState);
-		// A listener that fails (a screen whose scene objects are missing) is logged, and the
-		// others and the state machine go on; the same for notifications.
-		if (onGameStateChanged != null)
-			foreach (GameStateChanged handler in onGameStateChanged.GetInvocationList())
-			{
-				try { handler(oldState, newState); }
-				catch (Exception e) { Debug.LogException(e); }
-			}
+		Broadcast(onGameStateChanged, oldState, newState);
+	}
+
+	/// <summary>
+	/// Calls each listener; one that fails (a screen whose scene objects are missing) is logged,
+	/// and the others and the game go on.
+	/// </summary>
+	static void Broadcast(Delegate listeners, params object[] args)
+	{
+		if (listeners == null)
+			return;
+		foreach (Delegate listener in listeners.GetInvocationList())
+		{
+			try { listener.DynamicInvoke(args); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+		}
 	}
 
 	public void SetPendingGameStateWithDefaultFade(GameState newState)
@@ -261,18 +270,12 @@ public partial class GameManager : MonoBehaviour
 
 	public void Notify(Notification n)
 	{
-		if (onNotification != null)
-			foreach (NotificationHandler handler in onNotification.GetInvocationList())
-			{
-				try { handler(n); }
-				catch (Exception e) { Debug.LogException(e); }
-			}
+		Broadcast(onNotification, n);
 	}
 
 	void NotifyCrystalStrideEnded(int value, int profit, Vector3 pos, bool perfect)
 	{
-		if (onCrystalStrideEnded != null)
-			onCrystalStrideEnded(value, profit, pos, perfect);
+		Broadcast(onCrystalStrideEnded, value, profit, pos, perfect);
 	}
 
 	public bool HasDynamicFlag(string flag)
