@@ -58,9 +58,11 @@ public static class Run
 		return gm;
 	}
 
+	/// <summary>A button's event handed to the menu; what fails is logged, as the engine does with a message.</summary>
 	public static void Click(string button, string param = null, Object item = null)
 	{
-		GameManager.instance.menuSystem.UIEvent(button, param, item, null);
+		try { GameManager.instance.menuSystem.UIEvent(button, param, item, null); }
+		catch (System.Exception e) { Debug.LogException(e); }
 	}
 
 	public static T Field<T>(object o, string name)
