@@ -124,7 +124,7 @@ public class ChapterGenerator {
 		};
 
 		int fillGroup;
-		int levelTableRows = 4;
+		int levelTableRows = 3;
 		int levelTableCols = 7;
 		// Six groups, each rotated one step further around the centre.
 		for (fillGroup = 0; fillGroup < 6; fillGroup++)
