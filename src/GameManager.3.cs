@@ -258,7 +258,23 @@ public partial class GameManager : MonoBehaviour
 		return time;
 	}
 
+	/// <summary>
+	/// Unlocking every chapter is an in-app purchase.
+	/// </summary>
 	public void NotifyUnlockAllChapters()
+	{
+		BuyIAP(IAP_UNLOCK_ALL, false, (bool success) => {
+			if (success)
+			{
+				SetPendingGameStateWithDefaultFade(GameState.ChapterSelection_Unlock);
+				return;
+			}
+			PushPreviousGameState(_gameState);
+			SetPendingGameStateWithDefaultFade(GameState.DialogIAPFailed);
+		});
+	}
+
+	void UnlockAllChapters()
 	{
 		for (int i = 1; i <= m_gameData.GetChapterCount(); i++)
 			if (!m_profile.IsChapterUnlocked(i))

@@ -8,6 +8,7 @@ using System;
 public partial class GameManager : MonoBehaviour
 {
 	public const string IAP_REMOVE_ADS = "iap_remove_ads";
+	public const string IAP_UNLOCK_ALL = "iap_unlock_all_chapters";
 
 	Shop shop
 	{
@@ -101,8 +102,8 @@ public partial class GameManager : MonoBehaviour
 	public void BuyIAP(string iapId, bool consumable, Action<bool> done)
 	{
 		GoogleIAB.purchaseProduct(iapId, consumable, (bool success) => {
-			if (success && iapId == IAP_REMOVE_ADS)
-				RemoveAds();
+			if (success)
+				GrantIAP(iapId);
 			done(success);
 		});
 	}
@@ -120,6 +121,17 @@ public partial class GameManager : MonoBehaviour
 		});
 	}
 
+	/// <summary>
+	/// What a paid purchase that is not a gem pack gives.
+	/// </summary>
+	void GrantIAP(string iapId)
+	{
+		if (iapId == IAP_REMOVE_ADS)
+			RemoveAds();
+		else if (iapId == IAP_UNLOCK_ALL)
+			UnlockAllChapters();
+	}
+
 	void RemoveAds()
 	{
 		m_profile.kvpInt("adsRemoved", 1);
@@ -133,7 +145,6 @@ public partial class GameManager : MonoBehaviour
 	public void NotifyRestorePurchases()
 	{
 		foreach (string sku in GoogleIAB.ownedProducts())
-			if (sku == IAP_REMOVE_ADS)
-				RemoveAds();
+			GrantIAP(sku);
 	}
 }

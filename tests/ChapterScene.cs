@@ -9,6 +9,7 @@ using UnityEngine;
 public class ChapterScene
 {
 	public Character character;
+	public LevelData level;
 	public Transform templates;
 
 	static Transform Child(Transform parent, string name, Vector3 pos, params Type[] comps)
@@ -47,7 +48,7 @@ public class ChapterScene
 
 		GameObject level = new GameObject("LevelData");
 		level.SetActive(false);
-		LevelData ld = level.AddComponent<LevelData>();
+		LevelData ld = this.level = level.AddComponent<LevelData>();
 		ld.m_defaultZone = "zone1";
 		ld.m_cameraPrefab = Child(templates, "Camera", Vector3.zero, typeof(Camera), typeof(FollowingCamera));
 		ZoneData zd = Child(level.transform, "Zone1", Vector3.zero, typeof(ZoneData)).GetComponent<ZoneData>();

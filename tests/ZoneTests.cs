@@ -3,7 +3,7 @@ using Xunit;
 
 public class ZoneTests
 {
-	static GameManager StartZone(out ChapterScene scene)
+	internal static GameManager StartZone(out ChapterScene scene)
 	{
 		Run.Fresh();
 		GameManager gm = Run.Start();
