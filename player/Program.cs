@@ -2,7 +2,7 @@
 // new GameObject, runs the stand-in engine's frames, and hands the UI button names given on the
 // command line to MenuSystem.UIEvent, as the UI scene's relay hands on a click.
 // Usage: player FRAMES [BUTTON[:PARAM] ...]; a button is handed on once the game has settled
-// in a state (no state pending, no fade running).
+// in a state (no state pending, no fade running) past the splash and the intro.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -21,7 +21,7 @@ public static class Program
 			Engine.Step();
 			GameManager gm = GameManager.instance;
 			bool settled = gm != null && gm.pendingGameState == GameState.None && gm.fadeDir == 0
-				&& gm._gameState != GameState.None && gm._gameState != GameState.SplashScreen;
+				&& gm._gameState != GameState.None && gm._gameState != GameState.SplashScreen && gm._gameState != GameState.Intro;
 			if (settled && buttons.Count > 0)
 			{
 				string[] button = buttons.Dequeue().Split(':');

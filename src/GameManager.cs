@@ -73,7 +73,7 @@ public partial class GameManager : MonoBehaviour
 	public GameState _gameState = GameState.None;
 	public GameState pendingGameState = GameState.None;
 	Stack<GameState> m_previousGameStates = new Stack<GameState>();
-	List<string> m_dynamicFlags = new List<string>();
+	public List<string> m_dynamicFlags = new List<string>();
 
 	// fade: 1 is the scene fully shown, 0 is black; fadeDir moves it and returns to 0 when done
 	public float fadeAlpha = 1;
