@@ -49,15 +49,8 @@ public partial class GameManager : MonoBehaviour
 	{
 		ShopEntry se = shop.GetItem(id);
 		int cost;
-		ShopItemAvailability avail = shop.GetAvailability(m_profile, se, false, out cost);
-		if (avail == ShopItemAvailability.PURCHASE_CANNOT_AFFORD || avail == ShopItemAvailability.UPGRADE_CANNOT_AFFORD)
-		{
-			SetPendingGameStateWithDefaultFade(GameState.NotEnoughGems);
+		if (!CanPay(se, false, out cost))
 			return false;
-		}
-		if (avail != ShopItemAvailability.PURCHASE_AVAILABLE && avail != ShopItemAvailability.UPGRADE_AVAILABLE)
-			return false;
-
 		int level = se.type == ShopEntry.ItemType.Consumable ? 1 : m_profile.GetItemLevel(id) + 1;
 		m_profile.crystals -= cost;
 		shop.BuyItem(se, level, false);
@@ -74,19 +67,23 @@ public partial class GameManager : MonoBehaviour
 	{
 		ShopEntry se = shop.GetItem(id);
 		int cost;
-		ShopItemAvailability avail = shop.GetAvailability(m_profile, se, true, out cost);
-		if (avail == ShopItemAvailability.PURCHASE_CANNOT_AFFORD || avail == ShopItemAvailability.UPGRADE_CANNOT_AFFORD)
-		{
-			SetPendingGameStateWithDefaultFade(GameState.NotEnoughGems);
+		if (!CanPay(se, true, out cost))
 			return false;
-		}
-		if (avail != ShopItemAvailability.PURCHASE_AVAILABLE && avail != ShopItemAvailability.UPGRADE_AVAILABLE)
-			return false;
-
 		m_profile.crystals -= cost;
 		shop.BuyItem(se, m_profile.GetItemLevel(id), true);
 		m_profile.SaveProfile();
 		return true;
+	}
+
+	/// <summary>
+	/// Whether the purchase or recharge is on sale and affordable; too dear opens not-enough-gems.
+	/// </summary>
+	bool CanPay(ShopEntry se, bool recharge, out int cost)
+	{
+		ShopItemAvailability avail = shop.GetAvailability(m_profile, se, recharge, out cost);
+		if (avail == ShopItemAvailability.PURCHASE_CANNOT_AFFORD || avail == ShopItemAvailability.UPGRADE_CANNOT_AFFORD)
+			SetPendingGameStateWithDefaultFade(GameState.NotEnoughGems);
+		return avail == ShopItemAvailability.PURCHASE_AVAILABLE || avail == ShopItemAvailability.UPGRADE_AVAILABLE;
 	}
 
 	public void GiveGems(int count)

@@ -3,11 +3,11 @@ using Xunit;
 
 public class SettingsTests
 {
-	static GameManager InSettings()
+	static GameManager InSettings(params string[] more)
 	{
 		Run.Fresh();
-		UIScene.Build("Panel Settings", "Label Music", "Label Effect", "Label Developer", "Label Performance", "Label Force Ads",
-			"Slider Music Volume", "Slider Effect Volume", "ButtonSettings", "ButtonDeveloper", "DEV Unlock");
+		UIScene.Build(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(new[] { "Panel Settings", "Label Music", "Label Effect",
+			"Label Developer", "Label Performance", "Label Force Ads", "Slider Music Volume", "Slider Effect Volume", "ButtonSettings" }, more)));
 		GameManager gm = Run.Start();
 		UIScene.Click("ButtonSettings");
 		Run.Settle();
@@ -34,24 +34,15 @@ public class SettingsTests
 	[Fact]
 	public void DeveloperModeShowsTheDevButtonsAndGodModeKeepsTheHitpoints()
 	{
-		GameManager gm = InSettings();
-		GameObject dev = GameObject.Find("UIScene/DEV Unlock");
-		Assert.Null(dev);
+		GameManager gm = InSettings("ButtonDeveloper", "DEV Unlock");
+		Assert.Null(GameObject.Find("UIScene/DEV Unlock"));
 		UIScene.Click("ButtonDeveloper");
 		Assert.True(gm.m_profile.developerMode);
 		Run.Click("ButtonBack");
 		Run.Settle();
 		Assert.NotNull(GameObject.Find("UIScene/DEV Unlock"));
 
-		ChapterScene scene = new ChapterScene();
-		Run.Click("ButtonChapterMenu");
-		Run.Settle();
-		Run.Click("ButtonChapter", "1");
-		Run.Settle();
-		gm.currentMapZone = gm._chapterData.GetMapZone(0, 0);
-		gm.NotifyConfirmPrestart();
-		Run.Settle();
-		Run.Frames(40);
+		ChapterScene scene = ZoneTests.PlayFirstZone(gm);
 		gm.ToggleGodMode();
 		scene.Touch("Spikes", "OnTriggerStay");
 		Assert.Equal(3, gm.m_session.m_hitpoints);

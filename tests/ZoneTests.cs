@@ -3,11 +3,18 @@ using Xunit;
 
 public class ZoneTests
 {
+	/// <summary>The first zone of chapter 1 started from the main menu of a fresh game.</summary>
 	internal static GameManager StartZone(out ChapterScene scene)
 	{
 		Run.Fresh();
 		GameManager gm = Run.Start();
-		scene = new ChapterScene();
+		scene = PlayFirstZone(gm);
+		return gm;
+	}
+
+	internal static ChapterScene PlayFirstZone(GameManager gm)
+	{
+		ChapterScene scene = new ChapterScene();
 		Run.Click("ButtonChapterMenu");
 		Run.Settle();
 		Run.Click("ButtonChapter", "1");
@@ -16,7 +23,7 @@ public class ZoneTests
 		gm.NotifyConfirmPrestart();
 		Run.Settle();
 		Run.Frames(40);
-		return gm;
+		return scene;
 	}
 
 	[Fact]
