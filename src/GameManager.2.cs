@@ -144,7 +144,8 @@ public partial class GameManager : MonoBehaviour
 		cachedCrystals = new List<Crystal>(FindObjectsOfType<Crystal>());
 		cachedSwingTargets = new List<SwingTarget>(FindObjectsOfType<SwingTarget>());
 		if (mz.parTimeCached <= 0)
-			mz.parTimeCached = mz.parTimeOverride > 0 ? mz.parTimeOverride : 60f;
+			mz.parTimeCached = mz.parTimeOverride > 0 ? mz.parTimeOverride
+				: LevelGenerator.GetParTimeEstimate(mz, m_gameData, m_levelGenerator.levelBlocks.ConvertAll(b => b.transform));
 
 		BeginSession();
 		m_activeCheckpoint = m_levelGenerator.checkPoints.Count > 0 ? m_levelGenerator.checkPoints[0] : null;
