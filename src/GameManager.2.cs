@@ -171,8 +171,20 @@ public partial class GameManager : MonoBehaviour
 		m_session.m_starflagsAtStart = zs.starflags;
 		m_session.m_timeRecordAtStart = zs.time;
 		m_session.m_gameTimeStartedAt = Time.time;
-		m_session.gemMagnetActive = m_profile.magnetBattery > 0;
+		// each run spends a charge of the gem magnet; the quick boost comes with its item
+		if (m_profile.magnetBattery > 0)
+		{
+			m_profile.magnetBattery--;
+			m_session.gemMagnetActive = true;
+			Notify(Notification.GemMagnetActivated);
+		}
+		else if (m_profile.GetCrystalMagnetLevel() > 0)
+		{
+			Notify(Notification.GemMagnetDepleted);
+		}
 		m_session.quickBoostActive = m_profile.GetItemLevel("QUICK_BOOST") > 0;
+		if (m_session.quickBoostActive)
+			Notify(Notification.QuickBoostActivated);
 		m_session.m_hitpoints = 3;
 		lastHitpointTarget = HitpointTarget.Default;
 		lastTimeTookDamage = -1000f;
@@ -377,11 +389,27 @@ public partial class GameManager : MonoBehaviour
 	// events from the run
 	//-----------------------------------------------------------------------------
 
+	AudioSource m_voiceSource;
+
+	/// <summary>
+	/// Events from the level: the runner's happy or danger voice, played with the chance given as
+	/// the parameter, or a notification named by the event (the tutorial finger's).
+	/// </summary>
 	public void NotifyEvent(string eventName, object param = null, Transform sender = null)
 	{
 		Character ch = GetCharacter();
-		if (ch)
-			ch.SendMessage(eventName, param, SendMessageOptions.DontRequireReceiver);
+		if (eventName == "PlayCharacterHappy" || eventName == "PlayCharacterDanger")
+		{
+			float chance = param is float ? (float)param : 1f;
+			if (ch && Random.value < chance)
+				PlayOneShot(eventName == "PlayCharacterHappy" ? ch.m_soundHappy : ch.m_soundDanger, ref m_voiceSource, "CharacterVoice", ch.transform);
+			return;
+		}
+		Notification n;
+		if (System.Enum.TryParse(eventName, out n))
+			Notify(n);
+		else
+			Debug.LogWarning("Unknown event " + eventName + " from " + sender);
 	}
 
 	public void NotifyJump()
