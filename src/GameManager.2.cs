@@ -25,7 +25,6 @@ public partial class GameManager : MonoBehaviour
 	public HitpointTarget lastHitpointTarget = HitpointTarget.Default;
 	public float lastTimeTookDamage = -1000f;
 	public float lastTimeBoostStarted = -1000f;
-	bool m_zoneCompleteAccepted;
 
 	public int currentChapter
 	{
@@ -141,8 +140,14 @@ public partial class GameManager : MonoBehaviour
 		m_levelGenerator.Generate(mz, ld.GetZoneById(zoneId), mz.seed);
 		yield return null;
 
-		cachedCrystals = new List<Crystal>(FindObjectsOfType<Crystal>());
-		cachedSwingTargets = new List<SwingTarget>(FindObjectsOfType<SwingTarget>());
+		// the blocks cached their crystals and swing targets; those a filter removed are left out
+		cachedCrystals.Clear();
+		cachedSwingTargets.Clear();
+		foreach (LevelBlock lb in m_levelGenerator.levelBlocks)
+		{
+			cachedCrystals.AddRange(lb.cachedCrystals.FindAll(c => c));
+			cachedSwingTargets.AddRange(lb.cachedSwingTargets.FindAll(t => t));
+		}
 		if (mz.parTimeCached <= 0)
 			mz.parTimeCached = mz.parTimeOverride > 0 ? mz.parTimeOverride
 				: LevelGenerator.GetParTimeEstimate(mz, m_gameData, m_levelGenerator.levelBlocks.ConvertAll(b => b.transform));
@@ -164,8 +169,7 @@ public partial class GameManager : MonoBehaviour
 	void BeginSession()
 	{
 		m_session = new GameSession();
-		foreach (Crystal c in cachedCrystals)
-			m_session.m_maxCrystals += 1;
+		m_session.m_maxCrystals = cachedCrystals.Count;
 		m_session.crystalsBalanceAtStart = m_profile.crystals;
 		ZoneState zs = m_profile.GetZoneState(m_currentChapter, m_currentMapZone);
 		m_session.m_starflagsAtStart = zs.starflags;
@@ -188,7 +192,6 @@ public partial class GameManager : MonoBehaviour
 		m_session.m_hitpoints = 3;
 		lastHitpointTarget = HitpointTarget.Default;
 		lastTimeTookDamage = -1000f;
-		m_zoneCompleteAccepted = false;
 	}
 
 	/// <summary>
@@ -695,11 +698,12 @@ public partial class GameManager : MonoBehaviour
 		m_profile.SaveProfile();
 	}
 
+	/// <summary>
+	/// The zone-complete screen has counted its gems; the win music gives way to the menu's.
+	/// </summary>
 	public void NotifyLevelCompleteScreenEnded()
 	{
-		if (m_zoneCompleteAccepted)
-			return;
-		m_zoneCompleteAccepted = true;
+		PlaySoundtrack(menuSystem.m_menuMusic);
 	}
 
 	/// <summary>

@@ -23,7 +23,6 @@ public partial class GameManager : MonoBehaviour
 	public Profile m_pendingCloudProfile;
 	public bool GPGSsignedIn;
 	List<LeaderBoard> m_leaderBoards = new List<LeaderBoard>();
-	List<Friend> m_friends = new List<Friend>();
 	Achievements m_achievements;
 	float m_bestDistanceAtStart;
 
@@ -260,10 +259,10 @@ public partial class GameManager : MonoBehaviour
 
 	public List<Friend> GetFriends()
 	{
-		m_friends.Clear();
+		List<Friend> friends = new List<Friend>();
 		foreach (Hashtable ht in FacebookStandIn.friends)
-			m_friends.Add(new Friend { id = ht["id"] as string, name = ht["name"] as string });
-		return m_friends;
+			friends.Add(new Friend { id = ht["id"] as string, name = ht["name"] as string });
+		return friends;
 	}
 
 	//-----------------------------------------------------------------------------

@@ -12,7 +12,6 @@ public partial class GameManager : MonoBehaviour
 	AudioSource m_uiLoopSource;
 	List<AudioSource> m_sfxSources = new List<AudioSource>();
 	IngameAssets m_ingameAssets;
-	MapMenuAssets m_mapMenuAssets;
 
 	IngameAssets ingameAssets
 	{
@@ -89,9 +88,8 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	public void NotifySFXVolumeAdjusted()
 	{
-		if (m_mapMenuAssets == null)
-			m_mapMenuAssets = Resources.Load("MapMenuAssets") as MapMenuAssets;
-		PlayUISound(m_mapMenuAssets ? m_mapMenuAssets.m_soundSFXAdjust : null);
+		MapMenuAssets assets = menuSystem.EnsureMapMenuAssets();
+		PlayUISound(assets ? assets.m_soundSFXAdjust : null);
 	}
 
 	//-----------------------------------------------------------------------------
