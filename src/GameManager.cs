@@ -134,6 +134,10 @@ public partial class GameManager : MonoBehaviour
 		menuSystem = menu.AddComponent<MenuSystem>();
 		menuSystem.m_uiRefAtlases = new UIAtlas[0];
 		menuSystem.m_uiRefFonts = new UIFont[0];
+		// The UI prefab also held the objective display, the map's camera and the menu music.
+		menuSystem.m_objectiveDisplay = menu.AddComponent<ObjectiveDisplay>();
+		menuSystem.m_menuMusic = menuSystem.m_introMusic = Resources.Load("Placeholders/Clip") as AudioClip;
+		_mainMenuCamera = new GameObject("MainMenuCamera", typeof(Camera)).transform;
 		menu.SetActive(true);
 		menuSystem.EnsureUI();
 	}

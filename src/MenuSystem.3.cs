@@ -286,6 +286,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 	
 	void UpdateDevInfoUI()
 	{
+		EnsureDevInfoUI();
 		var stats = profile.GetStats();
 		
 		string newText = string.Empty;

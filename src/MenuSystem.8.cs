@@ -73,13 +73,23 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// The hex drawn nearest a tap, within a hex's size on screen; the selection stays otherwise.
+    /// </summary>
     MapHex PickHex(Vector2 screenPos) {
         Camera cam = mainMenuCamera ? mainMenuCamera.GetComponent<Camera>() : null;
-        RaycastHit hit;
-        if(cam == null || !Physics.Raycast(cam.ScreenPointToRay(screenPos), out hit))
-            return m_selectedHex;
-        MapHex h = NGUITools.FindInParents<MapHex>(hit.collider.gameObject);
-        return h ? h : m_selectedHex;
+        MapHex picked = m_selectedHex;
+        float nearest = Screen.height * 0.08f;
+        foreach(MapHex h in m_mapHexes) {
+            if(!h || cam == null)
+                continue;
+            float d = Vector2.Distance(cam.WorldToScreenPoint(h.transform.position), screenPos);
+            if(d < nearest) {
+                nearest = d;
+                picked = h;
+            }
+        }
+        return picked;
     }
 
     /// <summary>

@@ -51,6 +51,7 @@ public class ChapterScene
 		LevelData ld = this.level = level.AddComponent<LevelData>();
 		ld.m_defaultZone = "zone1";
 		ld.m_cameraPrefab = Child(templates, "Camera", Vector3.zero, typeof(Camera), typeof(FollowingCamera));
+		ld.m_cameraPrefab.tag = "MainCamera";
 		ZoneData zd = Child(level.transform, "Zone1", Vector3.zero, typeof(ZoneData)).GetComponent<ZoneData>();
 		zd.data = new ZoneDataContainer { m_id = "zone1", m_MinBlocks = 1, m_MaxBlocks = 1 };
 		foreach (Transform b in new[] { start, run, end })
@@ -61,6 +62,7 @@ public class ChapterScene
 		player.tag = "Player";
 		player.SetActive(false);
 		character = player.AddComponent<Character>();
+		character.m_jumpVelocityCurve = new AnimationCurve();
 		character.m_MeshPrefab = Child(templates, "Mesh", Vector3.zero, typeof(Animation));
 		Transform shield = Child(templates, "Shield", Vector3.zero, typeof(MeshRenderer), typeof(Shield));
 		Child(shield, "Plane", Vector3.zero, typeof(MeshRenderer));

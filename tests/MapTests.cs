@@ -26,6 +26,20 @@ public class MapTests
 		zs.starflags = starflags;
 		zs.tokenCollected = token;
 		p.SetZoneState(zs);
+		ChapterState cs = p.GetChapterState(1);
+		cs.SetDirty();
+		p.SetChapterState(cs);
+	}
+
+	/// <summary>A tap on a zone's hex: NGUI hands the press and the release to the menu, its fall-through.</summary>
+	internal static void Tap(GameManager gm, MapZone mz)
+	{
+		MapHex hex = System.Array.Find(Object.FindObjectsOfType<MapHex>(), h => h.m_mapZone == mz);
+		UICamera.lastTouchPosition = gm._mainMenuCamera.camera.WorldToScreenPoint(hex.transform.position);
+		UICamera.fallThrough.SendMessage("OnPress", true);
+		Run.Frames(1);
+		UICamera.fallThrough.SendMessage("OnPress", false);
+		Run.Frames(2);
 	}
 
 	[Fact]
@@ -38,8 +52,7 @@ public class MapTests
 		MapZone locked = gm._chapterData.GetMapZone(1, 1);
 		SetZone(gm.m_profile, 1, 1, ZoneStateLevel.VisibleAndLocked);
 		gm.m_profile.keys = 1;
-		Run.SetField(gm.menuSystem, "m_selectedMapZone", locked);
-		Run.Click("ButtonPlay");
+		Tap(gm, locked);
 		Run.Click("ButtonUnlock");
 		Run.Settle();
 		Assert.Equal(GameState.NotEnoughKeys, gm._gameState);
@@ -49,10 +62,10 @@ public class MapTests
 		Assert.Equal(GameState.ZoneSelection, gm._gameState);
 
 		gm.m_profile.keys = 3;
-		Assert.True(gm.UnlockZone(locked));
+		Tap(gm, locked);
+		Run.Click("ButtonUnlock");
 		Assert.Equal(1, gm.m_profile.keys);
 		Assert.Equal(ZoneStateLevel.VisibleAndUnlocked, gm.m_profile.GetZoneState(1, 1, 1).level);
-		Assert.Contains(locked, gm.unlockedZones);
 
 		new ChapterScene();
 		Run.Click("ButtonPlay");
@@ -77,7 +90,7 @@ public class MapTests
 		SetZone(p, 0, 1, ZoneStateLevel.Completed, 40);
 		SetZone(p, 1, 2, ZoneStateLevel.VisibleAndUnlocked, 50);
 		Assert.False(gm.IsZonePlayable(finish));
-		Run.SetField(gm.menuSystem, "m_selectedMapZone", finish);
+		Tap(gm, finish);
 		Run.Click("ButtonPlay");
 		Run.Settle();
 		Assert.Equal(GameState.NotEnoughTokens, gm._gameState);

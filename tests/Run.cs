@@ -48,9 +48,11 @@ public static class Run
 		return GameManager.instance;
 	}
 
-	/// <summary>Starts the game as the player does, from Bootstrap, and waits for the main menu.</summary>
+	/// <summary>Starts the game as the player does, from Bootstrap with the UI scene, and waits for the main menu.</summary>
 	public static GameManager Start()
 	{
+		if (GameObject.Find("UIScene") == null)
+			UIScene.Build();
 		new GameObject("Bootstrap").AddComponent<Bootstrap>();
 		GameManager gm = Settle();
 		while (gm._gameState == GameState.Intro)

@@ -6,8 +6,7 @@ public class SettingsTests
 	static GameManager InSettings(params string[] more)
 	{
 		Run.Fresh();
-		UIScene.Build(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(new[] { "Panel Settings", "Label Music", "Label Effect",
-			"Label Developer", "Label Performance", "Label Force Ads", "Slider Music Volume", "Slider Effect Volume", "ButtonSettings" }, more)));
+		UIScene.Build(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(more, "ButtonSettings")));
 		GameManager gm = Run.Start();
 		UIScene.Click("ButtonSettings");
 		Run.Settle();
@@ -76,9 +75,14 @@ public class SettingsTests
 		Run.Click("ButtonDialogNo");
 		Run.Settle();
 		Assert.Equal(GameState.MainMenu, gm._gameState);
+		UIInputSaved name = new GameObject("Input Name").AddComponent<UIInputSaved>();
+		name.playerPrefsField = "name";
+		Run.Frames(1);
+		name.text = "Ann";
 		Run.Click("ButtonBack");
 		Run.Settle();
 		Run.Click("ButtonDialogYes");
 		Assert.True(Application.quitRequested);
+		Assert.Equal("Ann", PlayerPrefs.GetString("name"));
 	}
 }

@@ -13,6 +13,7 @@ public class StartTests
 		Assert.Equal(GameState.MainMenu, gm._gameState);
 		Assert.Contains("Game state: SplashScreen -> Intro", Run.Log);
 		Assert.Contains("Language: English", Run.Log);
+		Assert.True(gm.GetComponents<AudioSource>()[0].clip && gm.GetComponents<AudioSource>()[0].isPlaying);
 		Run.Frames(60);
 		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "local_profile.dat")));
 

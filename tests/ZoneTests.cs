@@ -33,6 +33,7 @@ public class ZoneTests
 		GameManager gm = StartZone(out scene);
 		Assert.Equal(GameState.Running, gm._gameState);
 		Assert.Equal(2, GameObject.Find("Checkpoint").transform.position.x, 3);
+		Assert.NotNull(GameObject.Find("UIScene/Panel Objectives"));
 
 		scene.Touch("Crystal");
 		scene.Touch("Key");

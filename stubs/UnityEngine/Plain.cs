@@ -110,7 +110,7 @@ namespace UnityEngine
 		public Color backgroundColor;
 		public CameraClearFlags clearFlags;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public static Camera main { get { return FindObjectOfType<Camera>(); } }
+		public static Camera main { get { return Array.Find(allCameras, c => c.CompareTag("MainCamera")); } }
 		public static Camera current { get { return main; } }
 		public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }

@@ -68,7 +68,12 @@ namespace UnityEngine
 		public static void LoadLevel(int index) { LoadLevel("#" + index); }
 		public static void LoadLevel(string name) { Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings."); }
 		public static void LoadLevelAdditive(string name) { LoadLevel(name); }
-		public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
+		public static void Quit()
+		{
+			quitRequested = true;
+			Debug.Log("Application.Quit");
+			Engine.Send(Engine.Objects.ToArray(), "OnApplicationQuit", null, SendMessageOptions.DontRequireReceiver);
+		}
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
 	}
 
@@ -138,7 +143,7 @@ namespace UnityEngine
 		{
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 			{
-				Type t = a.GetType(name);
+				Type t = a.GetType(name) ?? a.GetType("UnityEngine." + name);
 				if (t != null) return t;
 			}
 			return null;
@@ -149,7 +154,7 @@ namespace UnityEngine
 		public static Object Load(string path, Type type)
 		{
 			Object o;
-			if (s_loaded.TryGetValue(path, out o)) return o;
+			if (s_loaded.TryGetValue(path, out o)) return AsType(o, type);
 			string json = Find(path);
 			if (json == null) return null;
 			using (JsonDocument doc = Parse(json))
@@ -157,11 +162,47 @@ namespace UnityEngine
 				JsonElement typeName;
 				// data without a class of its own is a text asset, as a .json file is in the engine
 				if (type == typeof(TextAsset) || !doc.RootElement.TryGetProperty("$type", out typeName)) o = new TextAsset { text = json };
+				else if (typeName.GetString() == "GameObject") o = Prefab(doc.RootElement, null, null);
 				else o = (Object)Fill(FindType(typeName.GetString()), doc.RootElement);
 			}
 			o.name = Path.GetFileName(path);
 			s_loaded[path] = o;
-			return o;
+			return AsType(o, type);
+		}
+
+		/// <summary>A prefab loaded as one of its components, as the engine does for a Transform field.</summary>
+		static Object AsType(Object o, Type type)
+		{
+			return o is GameObject && type != null && typeof(Component).IsAssignableFrom(type) ? ((GameObject)o).GetComponent(type) : o;
+		}
+
+		[ThreadStatic] static Transform s_prefabRoot;
+
+		/// <summary>
+		/// A prefab: an asset, not in the scene, whose scripts wake in its copies. "components" names
+		/// each component with its fields (a field naming a child's path gets that child), "children"
+		/// its child objects.
+		/// </summary>
+		static GameObject Prefab(JsonElement e, Transform parent, Transform root)
+		{
+			JsonElement v;
+			GameObject go = new GameObject(e.TryGetProperty("name", out v) ? v.GetString() : "Prefab");
+			Engine.Objects.Remove(go);
+			go.m_activeSelf = parent != null;
+			if (parent != null) go.transform.SetParent(parent, false);
+			root = root ?? go.transform;
+			if (e.TryGetProperty("children", out v))
+				foreach (JsonElement child in v.EnumerateArray()) Prefab(child, go.transform, root);
+			if (e.TryGetProperty("components", out v))
+				foreach (JsonProperty p in v.EnumerateObject())
+				{
+					Component c = go.AddComponent(FindType(p.Name));
+					s_prefabRoot = root;
+					FillFields(c, p.Value);
+					s_prefabRoot = null;
+				}
+			if (parent == null) go.m_activeSelf = true;
+			return go;
 		}
 
 		/// <summary>Makes a value of a type from JSON, as the engine fills serialized fields.</summary>
@@ -185,8 +226,12 @@ namespace UnityEngine
 				foreach (JsonElement item in e.EnumerateArray()) l.Add(Fill(type.GetGenericArguments()[0], item));
 				return l;
 			}
-			if (typeof(Object).IsAssignableFrom(type) && !typeof(ScriptableObject).IsAssignableFrom(type) && e.ValueKind == JsonValueKind.String)
-				return Load(e.GetString(), type);
+			if (typeof(Object).IsAssignableFrom(type) && e.ValueKind == JsonValueKind.String)
+			{
+				if (s_prefabRoot == null || !(typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))) return Load(e.GetString(), type);
+				Transform t = e.GetString() == "" ? s_prefabRoot : s_prefabRoot.Find(e.GetString());
+				return t == null ? null : type == typeof(GameObject) ? (object)t.gameObject : t.GetComponent(type);
+			}
 			return FillFields(Activator.CreateInstance(type), e);
 		}
 
