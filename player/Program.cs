@@ -1,5 +1,5 @@
-// The start. Unity isn't here, so this does the engine's part and no more: it puts Bootstrap on a
-// new GameObject, runs the stand-in engine's frames, and hands the UI button names given on the
+// The start. Unity isn't here, so this does the engine's part and no more: it lays the UI scene's
+// blank objects (tests/UIScene.cs), puts Bootstrap on a new GameObject, runs the stand-in engine's frames, and hands the UI button names given on the
 // command line to MenuSystem.UIEvent, as the UI scene's relay hands on a click.
 // Usage: player FRAMES [BUTTON[:PARAM] ...]; a button is handed on once the game has settled
 // in a state (no state pending, no fade running) past the splash and the intro.
@@ -15,6 +15,7 @@ public static class Program
 		if (buttons.Count > 0)
 			buttons.Dequeue();
 
+		UIScene.Build();
 		new GameObject("Bootstrap").AddComponent<Bootstrap>();
 		for (int i = 0; i < frames && !Application.quitRequested; i++)
 		{

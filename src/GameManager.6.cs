@@ -10,7 +10,10 @@ public partial class GameManager : MonoBehaviour
 	AudioSource m_musicSource;
 	AudioSource m_uiSource;
 	AudioSource m_uiLoopSource;
-	List<AudioSource> m_sfxSources = new List<AudioSource>();
+	/// <summary>
+	/// The world's sound sources, each with the factor on the effects volume of the loop it plays.
+	/// </summary>
+	Dictionary<AudioSource, float> m_sfxSources = new Dictionary<AudioSource, float>();
 	IngameAssets m_ingameAssets;
 
 	IngameAssets ingameAssets
@@ -78,9 +81,13 @@ public partial class GameManager : MonoBehaviour
 		m_musicSource.volume = m_profile.intensityMusic;
 		m_uiSource.volume = m_profile.volumeSfx;
 		m_uiLoopSource.volume = m_profile.volumeSfx;
-		m_sfxSources.RemoveAll(s => s == null);
-		foreach (AudioSource s in m_sfxSources)
-			s.volume = m_profile.volumeSfx;
+		foreach (AudioSource s in new List<AudioSource>(m_sfxSources.Keys))
+		{
+			if (s == null)
+				m_sfxSources.Remove(s);
+			else
+				s.volume = m_profile.volumeSfx * (s.loop ? m_sfxSources[s] : 1f);
+		}
 	}
 
 	/// <summary>
@@ -140,7 +147,7 @@ public partial class GameManager : MonoBehaviour
 		source.minDistance = so.m_minDist;
 		source.maxDistance = so.m_maxDist;
 		source.volume = m_profile.volumeSfx;
-		m_sfxSources.Add(source);
+		m_sfxSources[source] = 1f;
 	}
 
 	/// <summary>
@@ -173,6 +180,7 @@ public partial class GameManager : MonoBehaviour
 		source.loop = true;
 		source.pitch = Pitch(so.m_pitchLoop);
 		source.volume = m_profile.volumeSfx * so.m_volumeLoop;
+		m_sfxSources[source] = so.m_volumeLoop;
 		source.Play();
 	}
 
@@ -228,6 +236,7 @@ public partial class GameManager : MonoBehaviour
 		m_profile = new Profile();
 		UnlockChapter(1);
 		m_profile.SaveProfile();
+		RefershVolumeLevels();
 	}
 
 	public void NotifyResetStats()
@@ -278,9 +287,14 @@ public partial class GameManager : MonoBehaviour
 		Character ch = GetCharacter();
 		if (ch == null)
 			return;
+		if (ch.isTurboBoostActive)
+		{
+			ch.NotifyCrystalBoostEnded();
+			return;
+		}
 		if (!m_session.m_crystalBoostActive)
 			StartCrystalBoost();
-		ch.SetBoostPlatform(ch.isTurboBoostActive ? 0f : 5f);
+		ch.SetBoostPlatform(5f);
 	}
 
 	public void ToggleReverseGravity()

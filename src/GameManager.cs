@@ -57,8 +57,8 @@ public partial class GameManager : MonoBehaviour
 	/// Seconds the intro plays on the first start before the main menu follows.
 	/// </summary>
 	public float m_introDuration = 5f;
-	public float m_splashDuration = 3f;
 	float m_introStarted;
+	bool m_splashShown;
 
 	public GameData m_gameData;
 	public LocaleData m_localeData;
@@ -69,7 +69,6 @@ public partial class GameManager : MonoBehaviour
 	public FollowingCamera _followingCamera;
 	public Transform _temporaryContainer;
 
-	public int eulaPage;
 	public GameState _gameState = GameState.None;
 	public GameState pendingGameState = GameState.None;
 	Stack<GameState> m_previousGameStates = new Stack<GameState>();
@@ -155,8 +154,7 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	void UpdateStartup()
 	{
-		if (_gameState == GameState.SplashScreen && pendingGameState == GameState.None && fadeDir == 0
-			&& Time.realtimeSinceStartup - Bootstrap.launchTime >= m_splashDuration)
+		if (_gameState == GameState.SplashScreen && pendingGameState == GameState.None && fadeDir == 0 && m_splashShown)
 		{
 			if (m_profile.kvpInt("introShown") == 0)
 			{
@@ -288,12 +286,20 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Opens the EULA screen on one of its pages: 0 the EULA, 1 the privacy policy, 2 the terms.
+	/// Opens the EULA screen, which the UI scene holds as one page; the link followed (0 the EULA,
+	/// 1 the privacy policy, 2 the terms) changes nothing.
 	/// </summary>
 	public void NotifyEULA(int page)
 	{
-		eulaPage = page;
 		SetPendingGameStateWithDefaultFade(GameState.EULA);
+	}
+
+	/// <summary>
+	/// The menu has shown each splash screen.
+	/// </summary>
+	public void NotifySplashShown()
+	{
+		m_splashShown = true;
 	}
 
 	public void NotifyIntroSkip()

@@ -208,7 +208,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		case GameState.SplashScreen:
 			EnsureSplashUI();
 			m_uiSplash.SetActive(true);
-			StartCoroutine(SplashRoutine());
+			StartCoroutine(SplashScreens());
 			break;
 			
 		case GameState.MainMenu:

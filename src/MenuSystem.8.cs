@@ -23,6 +23,14 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// Each splash screen in turn; then the game may leave the splash.
+    /// </summary>
+    IEnumerator SplashScreens() {
+        yield return SplashRoutine();
+        gameManager.NotifySplashShown();
+    }
+
     #region ZONE_SELECTION_MAP
     /// <summary>
     /// The camera may range over the hexes' extent, widened by m_mapAdjustMin and m_mapAdjustMax.

@@ -543,11 +543,11 @@ public class Profile
 								binReader.ReadBoolean ();
 
 								if (i > 0) {
-										// The state is fetched but not stored back into
-										// chapterStates here; the version 23 block below stores
-										// chapter states.
+										// ChapterState is a struct: the changed copy is
+										// stored back.
 										ChapterState cs = profile.GetChapterState (i);
 										cs.unlocked = true;
+										profile.SetChapterState (cs);
 								}
 						}
 				}

@@ -47,6 +47,32 @@ public class ProfileTests
 	}
 
 	[Fact]
+	public void AVersion15SaveKeepsItsChapterUnlocksAndVolumes()
+	{
+		Run.Fresh();
+		using (BinaryWriter w = new BinaryWriter(File.Create(Path.Combine(Application.persistentDataPath, "profile.dat"))))
+		{
+			// version, crystals, items, shields, magnet timer, boost starter and saviour, markers, zones
+			foreach (int i in new[] { 15, 40, 0, 1 })
+				w.Write(i);
+			w.Write(0f);
+			foreach (int i in new[] { 0, 0, 0, 0 })
+				w.Write(i);
+			// chapter unlock flags, the first one extra; then the music and effects volumes
+			w.Write(3);
+			foreach (bool b in new[] { true, true, true })
+				w.Write(b);
+			w.Write(3);
+			w.Write(4);
+		}
+		Profile p = Profile.SelectAndLoadProfile();
+		Assert.Equal(40, p.crystals);
+		Assert.True(p.IsChapterUnlocked(1));
+		Assert.True(p.IsChapterUnlocked(2));
+		Assert.Equal(4, p.volumeSfxRaw);
+	}
+
+	[Fact]
 	public void AFirstVersionSaveIsReadAndABrokenOneGivesANewProfile()
 	{
 		Run.Fresh();

@@ -20,13 +20,14 @@ public class SoundTests
 		SoundObject crane = ScriptableObject.CreateInstance<SoundObject>();
 		crane.m_loopSound = new AudioClip { name = "loop" };
 		crane.m_endSound = new AudioClip { name = "end" };
+		crane.m_volumeLoop = 0.5f;
 		AudioSource source = null;
 		gm.PlayLoopSound(crane, ref source, "Crane", scene.character.transform);
 		Assert.True(source.loop && source.isPlaying);
 		Assert.Same(scene.character.transform, source.transform.parent);
 		gm.m_profile.volumeSfxRaw = 3;
 		gm.RefershVolumeLevels();
-		Assert.Equal(0.3f, source.volume, 3);
+		Assert.Equal(0.15f, source.volume, 3);
 		gm.PlayEndSound(crane, ref source, "Crane", null);
 		Assert.False(source.isPlaying);
 		Assert.Equal("end", source.lastPlayed.name);

@@ -8,6 +8,17 @@ public class StartTests
 	public void BootstrapReachesTheMainMenuWithTheProfileSavedForTheNextStart()
 	{
 		Run.Fresh();
+		UIScene.Build();
+		GameObject splash1 = GameObject.Find("UIScene/Splash1");
+		new GameObject("Bootstrap").AddComponent<Bootstrap>();
+		bool splash1Shown = false;
+		while (GameManager.instance == null || GameManager.instance._gameState != GameState.Intro)
+		{
+			Engine.Step();
+			splash1Shown |= GameManager.instance != null && GameManager.instance._gameState == GameState.SplashScreen
+				&& splash1.activeSelf && !GameObject.Find("UIScene/Splash0");
+		}
+		Assert.True(splash1Shown);
 		GameManager gm = Run.Start();
 
 		Assert.Equal(GameState.MainMenu, gm._gameState);

@@ -36,8 +36,27 @@ public class ToolsTests
 		Assert.Equal(0f, Time.timeScale);
 		Run.Click("DevFreeze");
 		Assert.Equal(1f, Time.timeScale);
+		gm.m_profile.volumeMusic = 1;
+		gm.RefershVolumeLevels();
 		Run.Click("DevResetProfile");
 		Assert.Equal(0, gm.m_profile.crystals);
+		Assert.Equal(gm.m_profile.intensityMusic, gm.GetComponents<AudioSource>()[0].volume);
+		Assert.True(gm.GetComponents<AudioSource>()[0].volume > 0.3f);
+	}
+
+	[Fact]
+	public void TheTurboToggleTurnsTheTurboOnAndOff()
+	{
+		ChapterScene scene;
+		GameManager gm = ZoneTests.StartZone(out scene);
+		GameManager.Notification last = GameManager.Notification.None;
+		gm.onNotification += n => last = n;
+		gm.ToggleTurboBoost();
+		Run.Frames(3);
+		Assert.True(scene.character.isTurboBoostActive);
+		gm.ToggleTurboBoost();
+		Assert.False(scene.character.isTurboBoostActive);
+		Assert.NotEqual(GameManager.Notification.BoostPlatformFailed, last);
 	}
 
 	static GameObject Filtered<T>(System.Action<T> setup) where T : Component
