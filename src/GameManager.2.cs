@@ -713,6 +713,7 @@ public partial class GameManager : MonoBehaviour
 	public void NotifyZoneCompleteAccepted()
 	{
 		m_levelGenerator.CleanUp();
+		menuSystem.MaybeShowInterstitials(false);
 		SetPendingGameStateWithDefaultFade(shouldShowChapterComplete ? GameState.ZoneSelection_ChapterComplete : GameState.ZoneSelection);
 	}
 

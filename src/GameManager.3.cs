@@ -61,7 +61,7 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The start zone of a chapter is open from the beginning, and the zones around it are shown.
+	/// The start zone of a chapter is open from the beginning, and the chapter's marker starts on it.
 	/// </summary>
 	public void MarkStartZone(ChapterData cd)
 	{
@@ -69,6 +69,13 @@ public partial class GameManager : MonoBehaviour
 		{
 			if (mz.type != MapZoneType.Start)
 				continue;
+			MarkerPos mp;
+			if (!m_profile.GetMarkerPosition(cd.number, out mp))
+			{
+				mp.x = mz.x;
+				mp.y = mz.y;
+				m_profile.SetMarkerPosition(cd.number, mp);
+			}
 			ZoneState zs = m_profile.GetZoneState(cd.number, mz);
 			if (zs.level < ZoneStateLevel.VisibleAndUnlocked)
 			{

@@ -22,7 +22,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		if (m_profile.kvpInt("forceAds") == 1)
 			return true;
-		return m_profile.kvpInt("adsRemoved") == 0;
+		return m_profile.kvpInt(IAP_REMOVE_ADS) == 0;
 	}
 
 	public void NotifyEnterShop()
@@ -48,6 +48,13 @@ public partial class GameManager : MonoBehaviour
 	public bool NotifyItemBought(string id)
 	{
 		ShopEntry se = shop.GetItem(id);
+		// an owned runner is made active again for free
+		if (se.type == ShopEntry.ItemType.Activable && m_profile.GetItemLevel(id) > 0)
+		{
+			m_profile.ActivateItem(id);
+			m_profile.SaveProfile();
+			return true;
+		}
 		int cost;
 		if (!CanPay(se, false, out cost))
 			return false;
@@ -98,6 +105,8 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	public void BuyIAP(string iapId, bool consumable, Action<bool> done)
 	{
+		// no interstitial covers the store's purchase
+		menuSystem.BlockInterstitials();
 		GoogleIAB.purchaseProduct(iapId, consumable, (bool success) => {
 			if (success)
 				GrantIAP(iapId);
@@ -131,7 +140,7 @@ public partial class GameManager : MonoBehaviour
 
 	void RemoveAds()
 	{
-		m_profile.kvpInt("adsRemoved", 1);
+		m_profile.kvpInt(IAP_REMOVE_ADS, 1);
 		m_profile.SaveProfile();
 		Burstly.HideBannerAds();
 	}

@@ -126,6 +126,7 @@ public partial class GameManager : MonoBehaviour
 		JsonUtility.FromJsonOverwrite((Resources.Load("ShopData") as TextAsset).text, gameObject.AddComponent<Shop>());
 		InitSound();
 		InitGameServices();
+		Burstly.Init();
 
 		// The menu's reference atlases and fonts live in the UI scene; they are set before its Awake.
 		GameObject menu = new GameObject("MenuSystem");
@@ -139,6 +140,8 @@ public partial class GameManager : MonoBehaviour
 		_mainMenuCamera = new GameObject("MainMenuCamera", typeof(Camera)).transform;
 		menu.SetActive(true);
 		menuSystem.EnsureUI();
+		// the shop's and the map's sounds and prefabs
+		menuSystem.EnsureMapMenuAssets();
 	}
 
 	void Start()
@@ -223,6 +226,9 @@ public partial class GameManager : MonoBehaviour
 		GameState oldState = _gameState;
 		_gameState = newState;
 		Debug.Log("Game state: " + oldState + " -> " + newState);
+		// the not-enough-gems dialog returns to the shop or prestart it was opened over
+		if (newState == GameState.NotEnoughGems)
+			PushPreviousGameState(oldState);
 		Broadcast(onGameStateChanged, oldState, newState);
 	}
 

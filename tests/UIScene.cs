@@ -56,7 +56,7 @@ public static class UIScene
 
 	/// <summary>A leaderboard row and the parts of a shop item, the same in each place they stand.</summary>
 	static readonly string[] Row = { "Leaderboard Player Name:UILabel", "Leaderboard Player Score:UILabel", "Leaderboard Player Pos:UILabel", "Background:UISlicedSprite", "Leaderboard Image:UITexture", "Checkbox Anchor/Checkbox:UICheckbox" };
-	static readonly string[] Item = { "Title/Label Title", "Label Bought", "Icon/Sprite Icon", "Buy/Button/Label", "Buy/Button/Sprite Gem", "Recharge/Button/Label", "Recharge/Button/Sprite Gem" };
+	static readonly string[] Item = { "Buy/Button:UIButton,UIButtonMessageEx", "Recharge/Button:UIButton,UIButtonMessageEx", "Buy/Indicators:UIList", "Recharge/Indicators:UIList", "Title/Label Title", "Label Bought", "Icon/Sprite Icon", "Buy/Button/Label", "Buy/Button/Sprite Gem", "Recharge/Button/Label", "Recharge/Button/Sprite Gem" };
 	static readonly string[] ShopItem = { "Desc/Label Desc", "Label Misc", "Label Level", "Label Charges" };
 
 	/// <summary>The scene, with more named objects (buttons a test clicks) when given.</summary>

@@ -19,8 +19,10 @@ public class ZoneTests
 		Run.Settle();
 		Run.Click("ButtonChapter", "1");
 		Run.Settle();
-		gm.currentMapZone = gm._chapterData.GetMapZone(0, 0);
-		gm.NotifyConfirmPrestart();
+		Run.Click("ButtonPlay");
+		Run.Settle();
+		Assert.Equal(GameState.Prestart, gm._gameState);
+		Run.Click("ButtonPlay");
 		Run.Settle();
 		Run.Frames(40);
 		return scene;
