@@ -138,6 +138,8 @@ public partial class GameManager : MonoBehaviour
 		string zoneId = string.IsNullOrEmpty(mz.zoneId) ? ld.m_defaultZone : mz.zoneId;
 		m_levelGenerator.CleanUp();
 		m_levelGenerator.Generate(mz, ld.GetZoneById(zoneId), mz.seed);
+		if (m_levelGenerator.vistaContainer)
+			m_levelGenerator.vistaContainer.SetActive(true);
 		yield return null;
 
 		// the blocks cached their crystals and swing targets; those a filter removed are left out
@@ -153,6 +155,7 @@ public partial class GameManager : MonoBehaviour
 				: LevelGenerator.GetParTimeEstimate(mz, m_gameData, m_levelGenerator.levelBlocks.ConvertAll(b => b.transform));
 
 		BeginSession();
+		SetNormalGravity(false);
 		m_activeCheckpoint = m_levelGenerator.checkPoints.Count > 0 ? m_levelGenerator.checkPoints[0] : null;
 		SpawnCharacter();
 		PlayZoneSoundtrack(false);
@@ -175,7 +178,7 @@ public partial class GameManager : MonoBehaviour
 		m_session.m_starflagsAtStart = zs.starflags;
 		m_session.m_timeRecordAtStart = zs.time;
 		m_session.m_gameTimeStartedAt = Time.time;
-		// each run spends a charge of the gem magnet; the quick boost comes with its item
+		// each run spends a charge of the gem magnet and one of the quick boost
 		if (m_profile.magnetBattery > 0)
 		{
 			m_profile.magnetBattery--;
@@ -186,9 +189,17 @@ public partial class GameManager : MonoBehaviour
 		{
 			Notify(Notification.GemMagnetDepleted);
 		}
-		m_session.quickBoostActive = m_profile.GetItemLevel("QUICK_BOOST") > 0;
+		int quickBoosts = m_profile.kvpInt(Shop.ITEM_QUICK_BOOST_RECHARGE);
+		m_session.quickBoostActive = quickBoosts > 0;
 		if (m_session.quickBoostActive)
+		{
+			m_profile.kvpInt(Shop.ITEM_QUICK_BOOST_RECHARGE, quickBoosts - 1);
 			Notify(Notification.QuickBoostActivated);
+		}
+		else if (m_profile.GetItemLevel(Shop.ITEM_QUICK_BOOST) > 0)
+		{
+			Notify(Notification.QuickBoostDepleted);
+		}
 		m_session.m_hitpoints = 3;
 		lastHitpointTarget = HitpointTarget.Default;
 		lastTimeTookDamage = -1000f;
@@ -291,14 +302,19 @@ public partial class GameManager : MonoBehaviour
 		PlayZoneSoundtrack(true);
 	}
 
-	void EndCrystalBoost()
+	/// <summary>
+	/// The boost ends: a fumble when its window ran out, a perfect stride at the goal.
+	/// </summary>
+	void EndCrystalBoost(bool atGoal = false)
 	{
 		GameSession s = m_session;
 		s.m_crystalBoostActive = false;
 		s.m_crystalBoostMeter = 0;
-		s.m_boostLostDuringZone = true;
 		Character ch = GetCharacter();
-		NotifyCrystalStrideEnded(s.m_crystalStrideValue, s.m_crystalStrideProfit, ch ? ch.transform.position : Vector3.zero, false);
+		NotifyCrystalStrideEnded(s.m_crystalStrideValue, s.m_crystalStrideProfit, ch ? ch.transform.position : Vector3.zero, atGoal);
+		if (atGoal)
+			return;
+		s.m_boostLostDuringZone = true;
 		if (ch)
 			ch.NotifyCrystalBoostEnded();
 		Notify(Notification.BoostFailed);
@@ -378,10 +394,11 @@ public partial class GameManager : MonoBehaviour
 		int next = levels.IndexOf(s.m_currentBoostLevel) + 1;
 		if (next <= 0 || next >= levels.Count)
 			return;
-		// the multiplier item's level caps how high the boost may climb
-		if (levels[next].level > m_profile.GetCrystalBoostMultiplier())
+		// the multiplier item at level n lets the boost climb to level n + 1
+		if (levels[next].level > m_profile.GetCrystalBoostMultiplier() + 1)
 			return;
-		if (s.m_crystalBoostComboCount >= levels[next].threshold)
+		// the quick boost climbs at the lower thresholds
+		if (s.m_crystalBoostComboCount >= (s.quickBoostActive ? levels[next].thresholdLow : levels[next].threshold))
 		{
 			s.m_currentBoostLevel = levels[next];
 			Notify(Notification.MultiplierIncreased);
@@ -450,11 +467,16 @@ public partial class GameManager : MonoBehaviour
 
 	public void NotifyTeleportingStarted(Portal portal)
 	{
-		PlayUISound(IngameSound(a => a.m_soundTeleportEnter));
+		PlayUISound(portal.m_soundOverride ? portal.m_soundOverride : IngameSound(a => a.m_soundTeleportEnter));
 	}
 
+	/// <summary>
+	/// Inside the portal: its event reaches the game, a voice with the portal's chance.
+	/// </summary>
 	public void NotifyTeleportedEntered(Portal portal)
 	{
+		if (!string.IsNullOrEmpty(portal.m_eventToGameManager))
+			NotifyEvent(portal.m_eventToGameManager, portal.m_CharacterVOPropability, portal.transform);
 	}
 
 	public void NotifyTeleportedExited(Portal portal)
@@ -472,13 +494,19 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A reverse-gravity trigger flips gravity while the game runs; the runner acts on a true answer.
+	/// A reverse-gravity trigger flips gravity while the game runs, the ways it allows; the runner
+	/// acts on a true answer, and may cheer or fear with the trigger's chances.
 	/// </summary>
 	public bool NotifyReverseGravityTriggered(ReverseGravityTrigger trigger)
 	{
-		if (_gameState != GameState.Running)
+		if (_gameState != GameState.Running || !(m_reverseGravity ? trigger.m_reverseToNormal : trigger.m_normalToReverse))
 			return false;
 		ToggleGravity(true);
+		float voice = Random.value;
+		if (voice < trigger.m_characterVOPropabilityHappy)
+			NotifyEvent("PlayCharacterHappy");
+		else if (voice < trigger.m_characterVOPropabilityHappy + trigger.m_characterVOPropabilityDanger)
+			NotifyEvent("PlayCharacterDanger");
 		return true;
 	}
 
@@ -651,8 +679,13 @@ public partial class GameManager : MonoBehaviour
 		SetGameState(GameState.PendingZoneComplete);
 		PlaySoundtrack(GetLevelData() ? GetLevelData().m_soundtrackWin : null);
 		if (m_session.m_crystalBoostActive)
-			EndCrystalBoost();
-		CreditRunProfit();
+			EndCrystalBoost(true);
+		// the profile gets what the zone-complete screen counts: the run's profit and 100 a new star
+		int bonus = 0;
+		foreach (Objective ob in m_currentMapZone.objectives)
+			if ((m_session.m_starflagsAtStart & MapZone.ObjectiveFlag(ob)) == 0 && ObjectiveCompleted(ob))
+				bonus += 100;
+		m_profile.crystals += m_session.m_crystalProfit + bonus;
 		SaveZoneResult();
 		yield return new WaitForSeconds(delay);
 		SetGameState(GameState.ZoneComplete);

@@ -608,6 +608,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
                     // new record.
                     if(gameSession.m_gameTime < gameSession.m_timeRecordAtStart || gameSession.m_timeRecordAtStart == 0) {
                         GameObject go = Instantiate(m_levelCompleteTextNewRecord) as GameObject;
+                        go.SetActive(true);
                         Vector3 orgScale = go.transform.localScale;
                         go.transform.parent = m_zoneCompleteObjective[i].labelSecondary.transform.parent;
                         go.transform.localScale = orgScale;
@@ -636,6 +637,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
                     gameManager.PlayUISound(m_ingameAssets.m_soundStarGet);
 
                     GameObject go = Instantiate(m_levelCompleteTextBonus) as GameObject;
+                    go.SetActive(true);
                     Vector3 orgScale = go.transform.localScale;
                     // The bonus tag is placed at z -50 under the star so it draws in front of it.
                     go.transform.parent = m_zoneCompleteObjective[i].starSpawn.parent;

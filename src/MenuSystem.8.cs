@@ -6,6 +6,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     // Update()
     //-----------------------------------------------------------------------------
     public void Update() {
+        UpdateNotifications();
         switch(gameState) {
         case GameState.Running:
         case GameState.PendingDead:
@@ -21,6 +22,41 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
                 Update_ZoneSelection(false);
             break;
         }
+    }
+
+    /// <summary>
+    /// The queued notices in turn: each in-game one for two seconds on its anchor while the run
+    /// goes on, each popup for three seconds over any screen.
+    /// </summary>
+    void UpdateNotifications() {
+        if(m_ingameNotification) {
+            bool running = gameState == GameState.Running || gameState == GameState.PendingDead;
+            bool showing = running && Time.time - m_ingameNotificationTime < 2f;
+            if(!showing && running && m_ingameNotificationQueue.Count > 0) {
+                NotificationEntry e = m_ingameNotificationQueue[0];
+                m_ingameNotificationQueue.RemoveAt(0);
+                m_ingameNotificationText.text = e.text;
+                m_ingameNotificationIcon.spriteName = e.icon;
+                m_ingameNotificationTime = Time.time;
+                showing = true;
+            }
+            m_ingameNotification.SetActive(showing);
+        }
+
+        if(!m_uiInstance)
+            return;
+        if(!m_popupNotificationPanel) {
+            m_popupNotificationPanel = m_uiInstance.GetUIObject("Panel Popup Notification");
+            m_popupNotificationText = m_popupNotificationPanel.GetComponentsInChildren<UILabel>(true)[0];
+        }
+        bool popup = Time.realtimeSinceStartup - m_popupNotificationTime < 3f;
+        if(!popup && m_popupNotificationQueue.Count > 0) {
+            m_popupNotificationText.text = m_popupNotificationQueue[0].text;
+            m_popupNotificationQueue.RemoveAt(0);
+            m_popupNotificationTime = Time.realtimeSinceStartup;
+            popup = true;
+        }
+        m_popupNotificationPanel.SetActive(popup);
     }
 
     /// <summary>

@@ -96,6 +96,8 @@ public class Shop : JALTAVELMonoBehaviour {
 			return profile.magnetBattery < shop.GetMaxMagnetBattery();
 		else if (id == ITEM_BOOST_KEEPER_RECHARGE)
 			return profile.crystalBoostSaviour < shop.GetMaxCrystalBoostSaviour();
+		else if (id == ITEM_QUICK_BOOST_RECHARGE)
+			return profile.kvpInt(ITEM_QUICK_BOOST_RECHARGE) < shop.GetMaxQuickBoostCharges();
 		else if (id == ITEM_KEYS)
 			return profile.keys < 30;
 		else if (id == ITEM_RESURRECT)
@@ -228,6 +230,8 @@ public class Shop : JALTAVELMonoBehaviour {
 			profile.magnetBattery = shop.GetMaxMagnetBattery();
 		else if (id == ITEM_BOOST_KEEPER_RECHARGE || id == ITEM_BOOST_KEEPER)
 			profile.crystalBoostSaviour = shop.GetMaxCrystalBoostSaviour();
+		else if (id == ITEM_QUICK_BOOST_RECHARGE || id == ITEM_QUICK_BOOST)
+			profile.kvpInt(ITEM_QUICK_BOOST_RECHARGE, shop.GetMaxQuickBoostCharges());
 	}
 	
 	public ShopItemAvailability GetAvailability(Profile profile, string id, bool recharge, out int cost)
@@ -354,6 +358,11 @@ public class Shop : JALTAVELMonoBehaviour {
 		{
 			charge = profile.crystalBoostSaviour;
 			maxCharge = GetMaxCrystalBoostSaviour();
+		}
+		else if (id == ITEM_QUICK_BOOST_RECHARGE || id == ITEM_QUICK_BOOST)
+		{
+			charge = profile.kvpInt(ITEM_QUICK_BOOST_RECHARGE);
+			maxCharge = GetMaxQuickBoostCharges();
 		}
 		else
 		{

@@ -100,6 +100,8 @@ public class ShopTests
 		Run.Settle();
 		Assert.Equal(1000, gm.m_profile.crystals);
 		Assert.Equal(GameState.Shop, gm._gameState);
+		Assert.Equal(Locale.GetInstance().GetText("ID_POPUP_GEMS_RECEIVED", JALTAVELUtility.FormatCredits(1000)),
+			GameObject.Find("UIScene/Panel Popup Notification/Label Popup").GetComponent<UILabel>().text);
 		Assert.Equal(JALTAVELUtility.FormatCredits(1000), GameObject.Find("UIScene/Label Shop Gems").GetComponent<UILabel>().text);
 
 		Assert.True(Row(gm, "Grid GemShop", "REMOVE_ADS").activeSelf);

@@ -33,7 +33,7 @@ public static class UIScene
 		"Panel GemShop", "Label GemShop Gems", "Grid GemShop:UIList", "Grid GemShop/GemShop Item", "Panel Prestart", "Label Prestart Gems",
 		"Panel DialogGeneric", "Dialog Title:UILabel", "Dialog Text:UILabel", "Dialog Button:UIButton,UIButtonMessageEx", "Dialog Button Back",
 		"Dialog Button YES:UIButton,UIButtonMessageEx", "Dialog Button NO:UIButton,UIButtonMessageEx",
-		"Panel Loading", "Label Loading", "Panel Tutorial", "Tutorial Hilight", "Group Tutorial:UIAnchorEx", "Tutorial Text:UILabel", "Tutorial Border:UISlicedSprite,UILayout",
+		"Panel Loading", "Label Loading", "Panel Popup Notification", "Panel Tutorial", "Tutorial Hilight", "Group Tutorial:UIAnchorEx", "Tutorial Text:UILabel", "Tutorial Border:UISlicedSprite,UILayout",
 	};
 
 	static readonly string[] Parts =
@@ -51,7 +51,7 @@ public static class UIScene
 		"Button Unlock/DifficultyParent/UnlockButtonDifficulty:UISprite", "Button Unlock/Label Keys Needed",
 		"Panel ZoneComplete/Table:UITable,UIAnchorEx", "Button Dead Revive/Label", "Row/Mark Container", "Panel Shop/Button Get More", "Grid Shop/Shop Header/Label Title",
 		"Grid GemShop/GemShop Item/Label Desc", "Grid GemShop/GemShop Item/Label Title", "Grid GemShop/GemShop Item/Buy/Button/Label", "Grid GemShop/GemShop Item/Sprite Icon",
-		"Dialog Button/Label", "Dialog Button YES/Label", "Dialog Button YES/Group/Sprite Gem", "Dialog Button NO/Label", "Tutorial Hilight/Box",
+		"Dialog Button/Label", "Dialog Button YES/Label", "Dialog Button YES/Group/Sprite Gem", "Dialog Button NO/Label", "Tutorial Hilight/Box", "Panel Popup Notification/Label Popup",
 	};
 
 	/// <summary>A leaderboard row and the parts of a shop item, the same in each place they stand.</summary>

@@ -36,18 +36,28 @@ public class ZoneTests
 		Assert.Equal(GameState.Running, gm._gameState);
 		Assert.Equal(2, GameObject.Find("Checkpoint").transform.position.x, 3);
 		Assert.NotNull(GameObject.Find("UIScene/Panel Objectives"));
+		Assert.NotNull(GameObject.Find("_GeneratedVista_zone1"));
+		Assert.Equal(new Vector3(0, -36, 0), Physics.gravity);
 
 		scene.Touch("Crystal");
+		Run.Frames(1);
 		scene.Touch("Key");
+		Run.Frames(1);
 		Assert.Equal(1, gm.m_session.m_crystalsCollected);
 		Assert.Equal(1, gm.m_profile.keys);
+		Assert.Equal(Locale.GetInstance().GetText("ID_KEY_COLLECTED", 1), GameObject.Find("UIScene/Anchor Notification/Label Notification").GetComponent<UILabel>().text);
+		Run.Frames(70);
+		Assert.Null(GameObject.Find("UIScene/Anchor Notification"));
 
 		scene.Touch("Exit");
-		Run.Frames(400);
+		Run.Frames(800);
 		Assert.Equal(GameState.ZoneComplete, gm._gameState);
 		ZoneState zs = gm.m_profile.GetZoneState(1, 0, 0);
 		Assert.Equal(ZoneStateLevel.Completed, zs.level);
-		Assert.Equal(1, gm.m_profile.crystals);
+		// the gem and 100 for each of the three new stars, as the screen counts them
+		Assert.Equal(301, gm.m_profile.crystals);
+		Assert.Equal(JALTAVELUtility.FormatCredits(301), GameObject.Find("UIScene/Label Profit").GetComponent<UILabel>().text);
+		Assert.Equal(3, System.Array.FindAll(Object.FindObjectsOfType<UILabel>(), l => l.name == "Label Bonus(Clone)").Length);
 		Assert.Equal(ZoneStateLevel.VisibleAndUnlocked, gm.m_profile.GetZoneState(1, 1, 0).level);
 	}
 
@@ -132,7 +142,7 @@ public class ZoneTests
 	{
 		ChapterScene scene;
 		GameManager gm = StartZone(out scene);
-		gm.m_profile.SetItemLevelActual("CRYSTAL_MULTIPLIER_LEVEL", 2);
+		gm.m_profile.SetItemLevelActual("CRYSTAL_MULTIPLIER_LEVEL", 1);
 		int strideValue = -1;
 		gm.onCrystalStrideEnded += (value, profit, pos, perfect) => strideValue = value;
 
@@ -156,5 +166,79 @@ public class ZoneTests
 		Assert.Equal(30, strideValue);
 		Assert.False(gm.ObjectivePossible(Objective.DoNotFumble));
 		Assert.Equal(38, gm.m_session.m_crystalsCollected);
+		// the notices show in turn: the boost, the multiplier, the fumble
+		UILabel notice = GameObject.Find("UIScene/Anchor Notification/Label Notification").GetComponent<UILabel>();
+		System.Collections.Generic.List<string> shown = new System.Collections.Generic.List<string>();
+		for (int i = 0; i < 300; i++, Run.Frames(1))
+			if (!shown.Contains(notice.text))
+				shown.Add(notice.text);
+		Assert.Equal(new[] { "Boost!", Locale.GetInstance().GetText("ID_MULTIPLIER_N", "2x"), "Fumbled!" }, shown);
+	}
+
+	[Fact]
+	public void AStrideThatReachesTheGoalIsPerfectAndTheQuickBoostClimbsSoonerForItsCharges()
+	{
+		Run.Fresh();
+		GameManager gm = Run.Start();
+		gm.m_profile.crystals = 4000;
+		Assert.True(gm.NotifyItemBought("QUICK_BOOST"));
+		Assert.True(gm.NotifyItemBought("CRYSTAL_MULTIPLIER_LEVEL"));
+		GameManager.Notification last = GameManager.Notification.None;
+		gm.onNotification += n => last = n;
+		ChapterScene scene = PlayFirstZone(gm);
+		bool perfect = false;
+		gm.onCrystalStrideEnded += (value, profit, pos, p) => perfect = p;
+
+		Collect(gm, 8);
+		Run.Frames(1);
+		Collect(gm, 8);
+		Assert.Equal(2, gm.crystalBoostMultiplier);
+		GameObject.Find("Exit").transform.position = scene.character.transform.position;
+		scene.Touch("Exit");
+		Run.Frames(400);
+		Assert.Equal(GameState.ZoneComplete, gm._gameState);
+		Assert.True(perfect);
+		Assert.True(gm.ObjectivePossible(Objective.DoNotFumble));
+
+		// three charges, one a run: the fourth run has none
+		for (int run = 2; run <= 4; run++)
+		{
+			gm.NotifyReplay();
+			Run.Settle();
+			Run.Frames(40);
+		}
+		Assert.Equal(GameManager.Notification.QuickBoostDepleted, last);
+		Assert.False(gm.m_session.quickBoostActive);
+	}
+
+	[Fact]
+	public void GravityTriggersFlipTheirWaysPortalsReachTheGameAndARestartSetsGravityBack()
+	{
+		ChapterScene scene;
+		GameManager gm = StartZone(out scene);
+		ReverseGravityTrigger oneWay = new GameObject("One way").AddComponent<ReverseGravityTrigger>();
+		oneWay.m_reverseToNormal = false;
+		Assert.True(gm.NotifyReverseGravityTriggered(oneWay));
+		Assert.Equal(new Vector3(0, 36, 0), Physics.gravity);
+		Assert.False(gm.NotifyReverseGravityTriggered(oneWay));
+		Assert.Equal(new Vector3(0, 36, 0), Physics.gravity);
+
+		GameManager.Notification last = GameManager.Notification.None;
+		gm.onNotification += n => last = n;
+		Portal portal = new GameObject("Portal", typeof(BoxCollider)).AddComponent<Portal>();
+		portal.m_eventToGameManager = "TutorialTouchHide";
+		portal.m_soundOverride = ScriptableObject.CreateInstance<SoundObject>();
+		portal.m_soundOverride.m_startSounds = new System.Collections.Generic.List<AudioClip> { new AudioClip { name = "whoosh" } };
+		portal.transform.position = scene.character.transform.position;
+		scene.Touch("Portal");
+		Assert.Equal("whoosh", gm.GetComponents<AudioSource>()[1].lastPlayed.name);
+		Run.Frames(30);
+		Assert.Equal(GameManager.Notification.TutorialTouchHide, last);
+
+		Run.Click("ButtonPause");
+		Run.Click("ButtonRestartZone");
+		Run.Settle();
+		Run.Frames(40);
+		Assert.Equal(new Vector3(0, -36, 0), Physics.gravity);
 	}
 }
