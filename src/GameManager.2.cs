@@ -594,6 +594,15 @@ public partial class GameManager : MonoBehaviour
 	{
 		Time.timeScale = 1f;
 		m_levelGenerator.CleanUp();
+		Everyplay.StopRecording();
+		if (isEndless)
+		{
+			// leaving ends the run: it is scored, and the tournament screen follows
+			SubmitEndlessScore(m_session.m_endlessDistance);
+			FinishEndlessRun();
+			PlaySoundtrack(menuSystem.m_menuMusic);
+			return;
+		}
 		SetPendingGameStateWithDefaultFade(GameState.ZoneSelection);
 	}
 
@@ -607,6 +616,7 @@ public partial class GameManager : MonoBehaviour
 	IEnumerator DeathFunc()
 	{
 		SetGameState(GameState.PendingDead);
+		Everyplay.StopRecording();
 		PlaySoundtrack(GetLevelData() ? GetLevelData().m_soundtrackLose : null);
 		yield return new WaitForSeconds(m_pendingDeadDuration);
 		if (_gameState != GameState.PendingDead)
@@ -646,6 +656,8 @@ public partial class GameManager : MonoBehaviour
 	{
 		m_session.m_revivesUsed++;
 		SpawnCharacter();
+		if (GetCharacter())
+			GetCharacter().RechargeHitpoints();
 		if (ingameAssets && ingameAssets.m_resurrectEffect && GetCharacter())
 			Instantiate(ingameAssets.m_resurrectEffect, GetCharacter().transform.position, Quaternion.identity);
 		SetGameState(GameState.Running);
@@ -677,6 +689,7 @@ public partial class GameManager : MonoBehaviour
 	IEnumerator ZoneCompleteFunc(float delay)
 	{
 		SetGameState(GameState.PendingZoneComplete);
+		Everyplay.StopRecording();
 		PlaySoundtrack(GetLevelData() ? GetLevelData().m_soundtrackWin : null);
 		if (m_session.m_crystalBoostActive)
 			EndCrystalBoost(true);
@@ -723,7 +736,12 @@ public partial class GameManager : MonoBehaviour
 		if (firstCompletion)
 			OpenNeighbours(mz);
 		if (mz.type == MapZoneType.Finish)
+		{
 			CompleteChapter();
+			// the chapter's time along its best route, in milliseconds, on its board
+			if (GPGSsignedIn)
+				PlayGameServices.submitScore(LeaderboardId(m_currentChapter), (long)(CalculateOptimalPaths(m_currentChapter, true) * 1000));
+		}
 
 		ChapterState cs = m_profile.GetChapterState(m_currentChapter);
 		cs.SetDirty();

@@ -55,7 +55,9 @@ public partial class GameManager : MonoBehaviour
 	{
 		m_currentChapter = chapter;
 		_chapterData = cd;
-		m_profile.lastActiveChapter = chapter;
+		// the tournament's generated chapter is not one to come back to
+		if (GetChapterData(chapter) != null)
+			m_profile.lastActiveChapter = chapter;
 		shouldShowChapterComplete = false;
 		MarkStartZone(cd);
 	}

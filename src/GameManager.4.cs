@@ -89,7 +89,10 @@ public partial class GameManager : MonoBehaviour
 	{
 		ShopItemAvailability avail = shop.GetAvailability(m_profile, se, recharge, out cost);
 		if (avail == ShopItemAvailability.PURCHASE_CANNOT_AFFORD || avail == ShopItemAvailability.UPGRADE_CANNOT_AFFORD)
+		{
+			PushPreviousGameState(_gameState);
 			SetPendingGameStateWithDefaultFade(GameState.NotEnoughGems);
+		}
 		return avail == ShopItemAvailability.PURCHASE_AVAILABLE || avail == ShopItemAvailability.UPGRADE_AVAILABLE;
 	}
 

@@ -61,7 +61,17 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	static int TournamentSeed()
 	{
-		return JALTAVELUtility.GetTimeStamp() / (7 * 24 * 3600);
+		return JALTAVELUtility.GetTimeStamp() / TOURNAMENT_SECONDS;
+	}
+
+	const int TOURNAMENT_SECONDS = 7 * 24 * 3600;
+
+	/// <summary>
+	/// The profile's endless best, when it was run in this week's tournament.
+	/// </summary>
+	bool HasBestThisTournament()
+	{
+		return m_profile.endlessScore > 0 && m_profile.endlessTimeStamp >= TournamentSeed() * TOURNAMENT_SECONDS;
 	}
 
 	/// <summary>
@@ -116,10 +126,12 @@ public partial class GameManager : MonoBehaviour
 	IEnumerator EndlessIntermissionFunc()
 	{
 		Time.timeScale = 1f;
-		CreditRunProfit();
 		endlessDistanceBase = m_session.m_endlessDistance;
 		float time = m_session.m_endlessTime;
+		int hitpoints = m_session.m_hitpoints;
+		// the intermission screen counts the profit in as it is credited
 		SetGameState(GameState.TournamentIntermission);
+		CreditRunProfit();
 		yield return new WaitForSeconds(m_intermissionDuration);
 		if (_gameState != GameState.TournamentIntermission)
 			yield break;
@@ -131,6 +143,7 @@ public partial class GameManager : MonoBehaviour
 		m_session.m_endlessStartX = ch ? ch.transform.position.x : 0;
 		m_session.m_endlessDistance = endlessDistanceBase;
 		m_session.m_endlessTime = time;
+		m_session.m_hitpoints = hitpoints;
 	}
 
 	/// <summary>
@@ -145,18 +158,19 @@ public partial class GameManager : MonoBehaviour
 
 	void SubmitEndlessScore(float distance)
 	{
-		if (distance > m_profile.endlessScore)
+		// a new best of this tournament is kept and posted
+		if (!HasBestThisTournament() || distance > m_profile.endlessScore)
 		{
 			m_profile.endlessScore = distance;
 			m_profile.endlessTimeStamp = JALTAVELUtility.GetTimeStamp();
+			if (PlayerPrefs.GetInt("UseFacebook", 0) == 1)
+				Facebook.postScore(Mathf.RoundToInt(distance));
 		}
 		LeaderBoard lb = GetLeaderBoard(0);
 		LeaderBoardEntry user = lb.GetUser();
 		if (user == null || distance > user.score)
 			lb.AddScore(distance, lb.userId, "You");
 		lb.Sort();
-		if (PlayerPrefs.GetInt("UseFacebook", 0) == 1)
-			FacebookStandIn.postScore(Mathf.RoundToInt(distance));
 		if (GPGSsignedIn)
 			PlayGameServices.submitScore(LeaderboardId(0), (long)(distance * 10));
 	}
@@ -177,13 +191,13 @@ public partial class GameManager : MonoBehaviour
 			Resurrect();
 			return;
 		}
+		// too few crystals: the run ends as without a revive, and Back from the dialog goes on from there
+		FinishEndlessRun();
 		if (yes)
 		{
-			PushPreviousGameState(GameState.TournamentDead);
+			PushPreviousGameState(pendingGameState);
 			SetPendingGameStateWithDefaultFade(GameState.NotEnoughGems);
-			return;
 		}
-		FinishEndlessRun();
 	}
 
 	/// <summary>
@@ -198,9 +212,9 @@ public partial class GameManager : MonoBehaviour
 		LeaderBoard lb = GetLeaderBoard(0);
 		bool passed = lb.GetScoresInRange(m_bestDistanceAtStart, distance).Exists(e => e.friendId != lb.userId);
 		LeaderBoardEntry top = lb.GetHighscore();
-		if (FacebookStandIn.isLoggedIn && top != null && top.friendId == lb.userId && passed)
+		if (Facebook.isLoggedIn && top != null && top.friendId == lb.userId && passed)
 			SetPendingGameStateWithDefaultFade(GameState.DialogTournamentWin);
-		else if (FacebookStandIn.isLoggedIn && passed)
+		else if (Facebook.isLoggedIn && passed)
 			SetPendingGameStateWithDefaultFade(GameState.DialogTournamentPassingBrag);
 		else
 			SetPendingGameStateWithDefaultFade(GameState.TournamentDead);
@@ -209,7 +223,7 @@ public partial class GameManager : MonoBehaviour
 	public void FBConfirmTournamentWinBrag(bool yes)
 	{
 		if (yes)
-			FacebookStandIn.post(Locale.GetInstance().GetText("ID_DIALOG_TOURNAMENT_WIN"));
+			Facebook.post(Locale.GetInstance().GetText("ID_DIALOG_TOURNAMENT_WIN"));
 		SetPendingGameStateWithDefaultFade(GameState.TournamentDead);
 	}
 
@@ -217,7 +231,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		if (yes)
 		{
-			FacebookStandIn.post(Locale.GetInstance().GetText("ID_DIALOG_TOURNAMENT_BRAG"));
+			Facebook.post(Locale.GetInstance().GetText("ID_DIALOG_TOURNAMENT_BRAG"));
 			GiveGems(m_gameData.endlessBragBonus);
 		}
 		SetPendingGameStateWithDefaultFade(GameState.TournamentDead);
@@ -233,9 +247,9 @@ public partial class GameManager : MonoBehaviour
 			LeaderBoard lb = new LeaderBoard();
 			lb.chapter = index;
 			lb.userId = "me";
-			lb.endOfTournament = (TournamentSeed() + 1) * 7 * 24 * 3600;
+			lb.endOfTournament = (TournamentSeed() + 1) * TOURNAMENT_SECONDS;
 			lb.endOfTournamentDate = JALTAVELUtility.TimestampToDate(lb.endOfTournament);
-			if (m_profile.endlessScore > 0)
+			if (HasBestThisTournament())
 				lb.AddScore(m_profile.endlessScore, lb.userId, "You");
 			m_leaderBoards.Add(lb);
 		}
@@ -245,10 +259,14 @@ public partial class GameManager : MonoBehaviour
 	void RefreshLeaderBoard()
 	{
 		LeaderBoard lb = GetLeaderBoard(0);
-		if (!FacebookStandIn.isLoggedIn)
+		if (!Facebook.isLoggedIn)
 			return;
-		lb.userId = FacebookStandIn.userId;
-		foreach (Hashtable ht in FacebookStandIn.getScores())
+		// the player's row goes under the id in use
+		LeaderBoardEntry user = lb.GetUser();
+		lb.userId = Facebook.userId;
+		if (user != null)
+			user.friendId = lb.userId;
+		foreach (Hashtable ht in Facebook.getScores())
 		{
 			LeaderBoardEntry e = LeaderBoardEntry.HashtableToEntry(ht);
 			lb.AddScore(e.score, e.friendId, e.displayName);
@@ -260,7 +278,7 @@ public partial class GameManager : MonoBehaviour
 	public List<Friend> GetFriends()
 	{
 		List<Friend> friends = new List<Friend>();
-		foreach (Hashtable ht in FacebookStandIn.friends)
+		foreach (Hashtable ht in Facebook.friends)
 			friends.Add(new Friend { id = ht["id"] as string, name = ht["name"] as string });
 		return friends;
 	}
@@ -271,9 +289,9 @@ public partial class GameManager : MonoBehaviour
 
 	public void FBLoginLogout()
 	{
-		if (FacebookStandIn.isLoggedIn)
+		if (Facebook.isLoggedIn)
 		{
-			FacebookStandIn.logout();
+			Facebook.logout();
 			PlayerPrefs.SetInt("UseFacebook", 0);
 		}
 		else
@@ -290,7 +308,7 @@ public partial class GameManager : MonoBehaviour
 			SetPendingGameStateWithDefaultFade(GameState.TournamentLeaderboards);
 			return;
 		}
-		FacebookStandIn.login((bool ok) => {
+		Facebook.login((bool ok) => {
 			PlayerPrefs.SetInt("UseFacebook", ok ? 1 : 0);
 			if (ok)
 			{
@@ -303,12 +321,12 @@ public partial class GameManager : MonoBehaviour
 
 	public void NotifyWantInviteFriends()
 	{
-		SetPendingGameStateWithDefaultFade(FacebookStandIn.isLoggedIn ? GameState.TournamentInvite : GameState.DialogFacebook);
+		SetPendingGameStateWithDefaultFade(Facebook.isLoggedIn ? GameState.TournamentInvite : GameState.DialogFacebook);
 	}
 
 	public void NotifyDoInviteFriends(List<string> friendIds)
 	{
-		FacebookStandIn.invite(friendIds);
+		Facebook.invite(friendIds);
 		SetPendingGameStateWithDefaultFade(GameState.TournamentLeaderboards);
 	}
 
@@ -333,6 +351,12 @@ public partial class GameManager : MonoBehaviour
 		Notify(signedIn ? Notification.GameServiceSignedIn : Notification.GameServiceSignedOut);
 		if (!signedIn)
 			return;
+		// the cloud save is offered for import where reloading is allowed; only then is this
+		// profile written to the cloud, from now on
+		if (Profile.allowProfileReloading && !Profile.allowWriteToCloud && Profile.GetLatestCloudProfile() != null)
+			NotifyImportFromCloud();
+		Profile.allowWriteToCloud = true;
+		PlayerPrefs.SetInt("allowWriteToCloud", 1);
 		// achievements earned while signed out are reported now
 		foreach (KeyValuePair<Achievement, bool> a in m_profile.GetAchievements())
 			if (a.Value)
@@ -433,10 +457,14 @@ public partial class GameManager : MonoBehaviour
 	// Everyplay
 	//-----------------------------------------------------------------------------
 
+	/// <summary>
+	/// Saves what was recorded of the run, if anything was.
+	/// </summary>
 	public void EveryplaySaveReplay()
 	{
 		Everyplay.StopRecording();
-		Everyplay.SaveReplay(m_session.m_gameTime);
+		if (Everyplay.recordedLength > 0)
+			Everyplay.SaveReplay();
 	}
 
 	public void EveryplayShow()

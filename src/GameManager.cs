@@ -226,9 +226,6 @@ public partial class GameManager : MonoBehaviour
 		GameState oldState = _gameState;
 		_gameState = newState;
 		Debug.Log("Game state: " + oldState + " -> " + newState);
-		// the not-enough-gems dialog returns to the shop or prestart it was opened over
-		if (newState == GameState.NotEnoughGems)
-			PushPreviousGameState(oldState);
 		Broadcast(onGameStateChanged, oldState, newState);
 	}
 

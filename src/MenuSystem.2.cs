@@ -458,6 +458,8 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		case GameState.TournamentIntermission:
 			EnsureEndlessUI(newState);
 			UpdateEndlessUI(newState);
+			m_endlessTextProfit.gameObject.SetActive(true);
+			m_endlessTextCounter.gameObject.SetActive(true);
 			m_endlessButtonPlay.SetActive(false);
 			m_endlessButtonRevive.SetActive(false);
 			m_endlessButtonInvite.SetActive(false);

@@ -299,6 +299,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		if (avail == ShopItemAvailability.PURCHASE_CANNOT_AFFORD ||
 			avail == ShopItemAvailability.UPGRADE_CANNOT_AFFORD)
 		{
+			gameManager.PushPreviousGameState(gameState);
 			gameManager.SetPendingGameStateWithDefaultFade(GameState.NotEnoughGems);
 			return;
 		}
@@ -329,6 +330,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		if (avail == ShopItemAvailability.PURCHASE_CANNOT_AFFORD ||
 		    avail == ShopItemAvailability.UPGRADE_CANNOT_AFFORD)
 		{
+			gameManager.PushPreviousGameState(gameState);
 			gameManager.SetPendingGameStateWithDefaultFade(GameState.NotEnoughGems);
 			return;
 		}

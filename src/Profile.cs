@@ -905,9 +905,9 @@ public class Profile
             byte[] data = stream.ToArray();
 
             GameManager gm = GameManager.GetInstance();
-            // The cloud slot is written only while signed in; the local file is written every
-            // time.
-            if(gm != null && gm.GPGSsignedIn==true) {
+            // The cloud slot is written only while signed in, once the cloud save was offered at
+            // sign-in; the local file is written every time.
+            if(gm != null && gm.GPGSsignedIn==true && allowWriteToCloud) {
 				// this triggers the resolution event to overwrite the local cache, which replaces it with whatever we write to the state too
 				PlayGameServices.setStateData( System.Convert.ToBase64String (data), 0);
             }

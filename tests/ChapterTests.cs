@@ -19,26 +19,34 @@ public class ChapterTests
 		Run.Settle();
 		Assert.Equal(GameState.ChapterSelection, gm._gameState);
 
-		// the finish of chapter 1, once its token is collected
+		// the finish of chapter 1, once the route to it is run and its token collected
+		PlayGameServices.SignInForTest(true);
+		Run.Click("ButtonGameCenter");
 		ChapterScene scene = new ChapterScene();
 		Run.Click("ButtonChapter", "1");
 		Run.Settle();
-		ZoneState token = gm.m_profile.GetZoneState(1, 2, 0);
-		token.tokenCollected = true;
-		token.level = ZoneStateLevel.Completed;
-		gm.m_profile.SetZoneState(token);
-		ZoneState finish = gm.m_profile.GetZoneState(1, 1, 2);
-		finish.level = ZoneStateLevel.VisibleAndUnlocked;
-		gm.m_profile.SetZoneState(finish);
-		gm.currentMapZone = gm._chapterData.GetMapZone(1, 2);
-		gm.NotifyConfirmPrestart();
+		foreach (int[] z in new[] { new[] { 0, 0, 10 }, new[] { 1, 0, 20 }, new[] { 2, 0, 30 }, new[] { 0, 1, 40 }, new[] { 1, 2, 0 } })
+		{
+			ZoneState zs = gm.m_profile.GetZoneState(1, z[0], z[1]);
+			zs.level = z[2] > 0 ? ZoneStateLevel.Completed : ZoneStateLevel.VisibleAndUnlocked;
+			zs.time = z[2];
+			zs.tokenCollected = z[0] == 2;
+			gm.m_profile.SetZoneState(zs);
+		}
+		Run.Click("ButtonBack");
 		Run.Settle();
-		Run.Frames(40);
+		Run.Click("ButtonChapter", "1");
+		Run.Settle();
+		MapTests.Tap(gm, gm._chapterData.GetMapZone(1, 2));
+		ZoneTests.PlayFromTheMap();
 		scene.Touch("Exit");
 		Run.Frames(400);
 		Assert.Equal(GameState.ZoneComplete, gm._gameState);
 		Assert.True(gm.m_profile.IsChapterUnlocked(2));
 		Assert.Equal(1, gm.m_profile.GetStat(Stat.CHAPTER_1_PASSED));
+		// the chapter's route time, in milliseconds, on its board
+		float run = gm.m_profile.GetZoneState(1, 1, 2).time;
+		Assert.Equal((10 + 20 + 30 + 20 + 40 + run) * 1000, PlayGameServices.scores["gp_leaderboard_1"], 0);
 		Run.Click("ButtonContinue");
 		Run.Settle();
 		Assert.Equal(GameState.ZoneSelection_ChapterComplete, gm._gameState);

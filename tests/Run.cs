@@ -21,7 +21,7 @@ public static class Run
 		Application.systemLanguage = SystemLanguage.English;
 		PlayGameServices.Reset();
 		GoogleIAB.Reset();
-		FacebookStandIn.Reset();
+		Facebook.Reset();
 		Log.Clear();
 		// TEST_LOG names a file that gets the log too, for reading a failing run
 		string file = System.Environment.GetEnvironmentVariable("TEST_LOG");

@@ -6,8 +6,8 @@ public class TournamentTests
 {
 	static Hashtable Friend(string id, string name, double score)
 	{
-		FacebookStandIn.friends.Add(new Hashtable { { "id", id }, { "name", name } });
-		return FacebookStandIn.scores[id] = new Hashtable { { "id", id }, { "name", name }, { "score", score } };
+		Facebook.friends.Add(new Hashtable { { "id", id }, { "name", name } });
+		return Facebook.scores[id] = new Hashtable { { "id", id }, { "name", name }, { "score", score } };
 	}
 
 	[Fact]
@@ -18,7 +18,7 @@ public class TournamentTests
 		ChapterScene scene = new ChapterScene();
 		Friend("f1", "Ann", 50);
 		Friend("f2", "Bob", 1000);
-		FacebookStandIn.LogInForTest("me");
+		Facebook.LogInForTest("me");
 		Run.Click("ButtonLoginFB");
 		Run.Settle();
 		Run.Click("ButtonDialogYes");
@@ -27,7 +27,7 @@ public class TournamentTests
 		Assert.Equal("Bob", gm.GetLeaderBoard(0).GetHighscore().displayName);
 		Assert.Equal(2, gm.GetFriends().Count);
 		gm.NotifyDoInviteFriends(new System.Collections.Generic.List<string> { "f1" });
-		Assert.Contains("f1", FacebookStandIn.invited);
+		Assert.Contains("f1", Facebook.invited);
 
 		Run.Settle();
 		Run.Click("ButtonPlay");
@@ -47,11 +47,11 @@ public class TournamentTests
 		Run.Settle();
 		Assert.Equal(GameState.TournamentDead, gm._gameState);
 		Assert.Equal(crystals + 500, gm.m_profile.crystals);
-		Assert.Single(FacebookStandIn.posts);
-		Assert.True((double)FacebookStandIn.scores["me"]["score"] >= 70);
+		Assert.Single(Facebook.posts);
+		Assert.True((double)Facebook.scores["me"]["score"] >= 70);
 
 		Run.Click("DevFBLogin");
-		Assert.False(FacebookStandIn.isLoggedIn);
+		Assert.False(Facebook.isLoggedIn);
 		Assert.Equal(0, PlayerPrefs.GetInt("UseFacebook"));
 	}
 

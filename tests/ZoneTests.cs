@@ -19,13 +19,19 @@ public class ZoneTests
 		Run.Settle();
 		Run.Click("ButtonChapter", "1");
 		Run.Settle();
+		PlayFromTheMap();
+		return scene;
+	}
+
+	/// <summary>Play on the map's selected zone, then on the prestart offers.</summary>
+	internal static void PlayFromTheMap()
+	{
 		Run.Click("ButtonPlay");
 		Run.Settle();
-		Assert.Equal(GameState.Prestart, gm._gameState);
+		Assert.Equal(GameState.Prestart, GameManager.instance._gameState);
 		Run.Click("ButtonPlay");
 		Run.Settle();
 		Run.Frames(40);
-		return scene;
 	}
 
 	[Fact]

@@ -42,7 +42,7 @@ public static class PlayGameServices
 	public static void authenticate() { if (authenticationEvent != null) authenticationEvent(s_signedIn); }
 	public static void signOut() { s_signedIn = false; }
 	public static bool isSignedIn() { return s_signedIn; }
-	public static string stateDataForKey(int key) { string s; return s_state.TryGetValue(key, out s) ? s : null; }
+	public static string stateDataForKey(int key) { string s; return s_signedIn && s_state.TryGetValue(key, out s) ? s : null; }
 	public static void setStateData(string data, int key) { if (s_signedIn) s_state[key] = data; }
 	public static void unlockAchievement(string id) { if (s_signedIn) unlockedAchievements.Add(id); }
 	public static void submitScore(string leaderboardId, long score)
@@ -79,7 +79,7 @@ public static class GoogleIAB
 }
 
 /// <summary>Facebook: logged out unless a test's own call logs in; keeps the friends, scores and posts it is given.</summary>
-public static class FacebookStandIn
+public static class Facebook
 {
 	static bool s_loggedIn;
 	public static string userId = "";
@@ -93,21 +93,31 @@ public static class FacebookStandIn
 	public static void logout() { s_loggedIn = false; }
 	public static void post(string message) { if (s_loggedIn) posts.Add(message); }
 	public static void invite(IEnumerable<string> ids) { if (s_loggedIn) invited.AddRange(ids); }
-	/// <summary>Keeps the player's score as the scores API would, as id, name and score.</summary>
-	public static void postScore(int score) { if (s_loggedIn) scores[userId] = new Hashtable { { "id", userId }, { "name", "You" }, { "score", (double)score } }; }
+	/// <summary>Keeps the player's best score as the scores API would, as id, name and score.</summary>
+	public static void postScore(int score)
+	{
+		Hashtable best;
+		if (s_loggedIn && (!scores.TryGetValue(userId, out best) || (double)best["score"] < score))
+			scores[userId] = new Hashtable { { "id", userId }, { "name", "You" }, { "score", (double)score } };
+	}
+	/// <summary>Whether a picture of this id is to be had: the player's or a friend's.</summary>
+	public static bool HasPicture(string id) { return s_loggedIn && (id == userId || friends.Exists(f => (string)f["id"] == id)); }
 	public static List<Hashtable> getScores() { return s_loggedIn ? new List<Hashtable>(scores.Values) : new List<Hashtable>(); }
 	public static void Reset() { s_loggedIn = false; userId = ""; friends.Clear(); scores.Clear(); posts.Clear(); invited.Clear(); }
 }
 
-/// <summary>Everyplay replays: records while asked, keeps the saved replays; nothing is captured.</summary>
+/// <summary>Everyplay replays: records while asked, keeps the length of each saved replay; nothing is captured.</summary>
 public static class Everyplay
 {
 	public static bool isRecording;
+	static float s_started;
+	/// <summary>The seconds between the last start and stop of recording, until saved.</summary>
+	public static float recordedLength;
 	public static readonly List<float> savedReplays = new List<float>();
 	public static bool IsSupported() { return true; }
-	public static void StartRecording() { isRecording = true; }
-	public static void StopRecording() { isRecording = false; }
-	public static void SaveReplay(float length) { savedReplays.Add(length); }
+	public static void StartRecording() { isRecording = true; s_started = Time.time; recordedLength = 0; }
+	public static void StopRecording() { if (isRecording) recordedLength = Time.time - s_started; isRecording = false; }
+	public static void SaveReplay() { savedReplays.Add(recordedLength); recordedLength = 0; }
 	public static void Show() { Debug.Log("Everyplay shown with " + savedReplays.Count + " replays"); }
 }
 

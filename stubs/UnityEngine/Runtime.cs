@@ -270,14 +270,21 @@ namespace UnityEngine
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-	/// <summary>No network here: a request ends at once with an error.</summary>
+	/// <summary>No network here: a request ends at once with an error, but for the picture of someone the Facebook stand-in knows, which is a blank texture.</summary>
 	public class WWW : IDisposable
 	{
 		public string url;
 		public WWW(string url) { this.url = url; }
 		public WWW(string url, WWWForm form) : this(url) { }
 		public bool isDone { get { return true; } }
-		public string error { get { return "no network"; } }
+		public string error
+		{
+			get
+			{
+				System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(url, "graph\\.facebook\\.com/([^/]+)/picture$");
+				return m.Success && global::Facebook.HasPicture(m.Groups[1].Value) ? null : "no network";
+			}
+		}
 		public string text { get { return ""; } }
 		public byte[] bytes { get { return new byte[0]; } }
 		public Texture2D texture { get { return new Texture2D(1, 1); } }
