@@ -10,33 +10,63 @@ public class TournamentTests
 		return Facebook.scores[id] = new Hashtable { { "id", id }, { "name", name }, { "score", score } };
 	}
 
+	/// <summary>An endless run from the tournament screen that dies after the given metres.</summary>
+	static void RunAndDie(GameManager gm, ChapterScene scene, float metres)
+	{
+		Run.Click("ButtonPlay");
+		Run.Settle();
+		Run.Frames(40);
+		scene.character.transform.position += new Vector3(metres, 0, 0);
+		Run.Frames(5);
+		gm.CheatKill();
+		Run.Frames(60);
+		Run.Click("ButtonDialogNo");
+		Run.Settle();
+	}
+
 	[Fact]
-	public void FacebookFriendsRankTheRunAndPassingOneOffersABragWithItsBonus()
+	public void FacebookFriendsRankTheBestRunOfTheWeekAndPassingOneOffersABragWithItsBonus()
 	{
 		Run.Fresh();
 		GameManager gm = Run.Start();
+		// a best from two weeks ago is not this tournament's
+		gm.m_profile.endlessScore = 500;
+		gm.m_profile.endlessTimeStamp = JALTAVELUtility.GetTimeStamp() - 14 * 24 * 3600;
 		ChapterScene scene = new ChapterScene();
 		Friend("f1", "Ann", 50);
 		Friend("f2", "Bob", 1000);
-		Facebook.LogInForTest("me");
+		Run.Click("ButtonPlayEndless");
+		Run.Settle();
+		Assert.Null(gm.GetLeaderBoard(0).GetUser());
+		RunAndDie(gm, scene, 20);
+		Assert.Equal(GameState.TournamentDead, gm._gameState);
+
+		// logged in, the player keeps one row, under the Facebook id; the friends' pictures load
+		Facebook.LogInForTest("u42");
 		Run.Click("ButtonLoginFB");
 		Run.Settle();
 		Run.Click("ButtonDialogYes");
 		Run.Settle();
 		Assert.Equal(GameState.TournamentLeaderboards, gm._gameState);
-		Assert.Equal("Bob", gm.GetLeaderBoard(0).GetHighscore().displayName);
+		LeaderBoard lb = gm.GetLeaderBoard(0);
+		Assert.Equal("u42", Assert.Single(lb.entries.FindAll(e => e.displayName == "You")).friendId);
+		Assert.Equal("Bob", lb.GetHighscore().displayName);
 		Assert.Equal(2, gm.GetFriends().Count);
+		UITexture[] pictures = System.Array.FindAll(Object.FindObjectsOfType<UITexture>(), t => t.name == "Leaderboard Image");
+		Assert.Equal(3, pictures.Length);
+		Assert.All(pictures, t => Assert.NotNull(t.mainTexture));
 		gm.NotifyDoInviteFriends(new System.Collections.Generic.List<string> { "f1" });
 		Assert.Contains("f1", Facebook.invited);
-
 		Run.Settle();
+
+		// a 70 m run passes Ann; its replay is what was recorded
 		Run.Click("ButtonPlay");
 		Run.Settle();
 		Run.Frames(40);
 		scene.character.transform.position += new Vector3(70, 0, 0);
 		Run.Frames(5);
 		Run.Click("ButtonSaveReplay");
-		Assert.Single(Everyplay.savedReplays);
+		Assert.Equal(gm.m_session.m_gameTime, Assert.Single(Everyplay.savedReplays), 1);
 		gm.CheatKill();
 		Run.Frames(60);
 		Run.Click("ButtonDialogNo");
@@ -48,7 +78,15 @@ public class TournamentTests
 		Assert.Equal(GameState.TournamentDead, gm._gameState);
 		Assert.Equal(crystals + 500, gm.m_profile.crystals);
 		Assert.Single(Facebook.posts);
-		Assert.True((double)Facebook.scores["me"]["score"] >= 70);
+		Assert.True((double)Facebook.scores["u42"]["score"] >= 70);
+		Run.Click("ButtonSaveReplay");
+		Assert.Single(Everyplay.savedReplays);
+
+		// a shorter run keeps the best on the board and offers no brag again
+		RunAndDie(gm, scene, 30);
+		Assert.Equal(GameState.TournamentDead, gm._gameState);
+		Assert.True((double)Facebook.scores["u42"]["score"] >= 70);
+		Assert.True(gm.GetLeaderBoard(0).GetUser().score >= 70);
 
 		Run.Click("DevFBLogin");
 		Assert.False(Facebook.isLoggedIn);
