@@ -101,6 +101,9 @@ public partial class GameManager : MonoBehaviour
 
 	public void NotifyConfirmPrestart()
 	{
+		// the map state pushed when the prestart opened is done with
+		if (_gameState == GameState.Prestart)
+			PopPreviousGameState();
 		StartCoroutine(StartZoneFunc());
 	}
 

@@ -162,7 +162,6 @@ public partial class GameManager : MonoBehaviour
 		zs.level = ZoneStateLevel.VisibleAndUnlocked;
 		m_profile.SetZoneState(zs);
 		unlockedZones.Add(mz);
-		PlayUISound(ingameAssets ? ingameAssets.m_soundUnlockZone : null);
 		return true;
 	}
 
@@ -340,11 +339,12 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The map pawn of the active character, from its prefab under Resources.
+	/// The map pawn of the active character (the first runner while none is chosen), from its
+	/// prefab under Resources.
 	/// </summary>
 	public Transform GetPlayerPawn()
 	{
-		PawnEntry pe = m_pawns.Find(p => p.id == m_profile.activeCharacter);
+		PawnEntry pe = m_pawns.Find(p => p.id == m_profile.activeCharacter) ?? (m_pawns.Count > 0 ? m_pawns[0] : null);
 		return pe == null ? null : Resources.Load(pe.prefabResource, typeof(Transform)) as Transform;
 	}
 }

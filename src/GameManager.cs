@@ -123,7 +123,12 @@ public partial class GameManager : MonoBehaviour
 
 		_temporaryContainer = new GameObject("Temporary").transform;
 		m_chapterMapNode = new GameObject("ChapterMap").transform;
-		JsonUtility.FromJsonOverwrite((Resources.Load("ShopData") as TextAsset).text, gameObject.AddComponent<Shop>());
+		Shop shop = gameObject.AddComponent<Shop>();
+		JsonUtility.FromJsonOverwrite((Resources.Load("ShopData") as TextAsset).text, shop);
+		// each runner the shop sells has its pawn on the map
+		foreach (ShopEntry se in shop.m_entries)
+			if (se.type == ShopEntry.ItemType.Activable)
+				m_pawns.Add(new PawnEntry { id = se.id, prefabResource = "Placeholders/Pawn" });
 		InitSound();
 		InitGameServices();
 		Burstly.Init();

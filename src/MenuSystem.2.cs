@@ -320,6 +320,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 			m_zoneSelectionChapterText.GetComponent<UILabel>().text = chapterString;
 			if(newState == GameState.ZoneSelection_ChapterComplete)
 			{
+				BuildBestPath();
 				StartCoroutine(ZoneSelection_Complete());
 			}
 			break;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 public partial class MenuSystem : JALTAVELMonoBehaviour {
     //-----------------------------------------------------------------------------
@@ -20,6 +21,10 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
         case GameState.ZoneSelection_ChapterComplete:
             if(m_uiZoneSelection)
                 Update_ZoneSelection(false);
+            // the best path shows node by node as the flight reveals it
+            foreach(BestPathNode n in m_bestPathSprites)
+                if(n.instance)
+                    n.instance.gameObject.SetActive(m_bestPathAlpha >= n.alpha);
             break;
         }
     }
@@ -120,6 +125,20 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     /// <summary>
     /// The hex drawn nearest a tap, within a hex's size on screen; the selection stays otherwise.
     /// </summary>
+    /// <summary>
+    /// A drag on the map, handed on by NGUI's fall-through: its movement, in map units at the
+    /// default zoom, is queued for the camera.
+    /// </summary>
+    void OnDrag(Vector2 screenDelta) {
+        if(gameState != GameState.ZoneSelection || !mainMenuCamera)
+            return;
+        float unitsPerPixel = 20f * Mathf.Tan(mainMenuCamera.GetComponent<Camera>().fieldOfView * 0.5f * Mathf.Deg2Rad) / Screen.height;
+        if(m_deltaQueue.Count >= MAX_DELTA_QUEUE)
+            m_deltaQueue.Dequeue();
+        m_deltaQueue.Enqueue(screenDelta * unitsPerPixel);
+        m_mapDragging = true;
+    }
+
     MapHex PickHex(Vector2 screenPos) {
         Camera cam = mainMenuCamera ? mainMenuCamera.GetComponent<Camera>() : null;
         MapHex picked = m_selectedHex;
@@ -189,6 +208,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
             m_zoneSelectionGoButtonTokenLabel.text = zs.tokenCollected ? "1/1" : "0/1";
         if(locked)
             m_zoneSelectionUnlockButton.GetComponentInChildren<UILabel>().text = locale.GetText("ID_N_KEYS", mz.keysNeeded);
+        m_objectiveDisplay.UpdateObjectives(mz, zs);
     }
 
     /// <summary>
@@ -201,8 +221,10 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
             return;
         if(!gameManager.IsZonePlayable(mz)) {
             ZoneState zs = profile.GetZoneState(gameManager.currentChapter, mz);
-            if(mz.type == MapZoneType.Finish && zs.level >= ZoneStateLevel.VisibleAndUnlocked)
+            if(mz.type == MapZoneType.Finish && zs.level >= ZoneStateLevel.VisibleAndUnlocked) {
+                gameManager.PushPreviousGameState(gameState);
                 gameManager.SetPendingGameStateWithDefaultFade(GameState.NotEnoughTokens);
+            }
             return;
         }
         gameManager.currentMapZone = mz;
@@ -222,6 +244,46 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
             return;
         RebuilZoneSelectionUI();
         HilightZone(MapZoneToMapHex(m_selectedMapZone));
+    }
+
+    /// <summary>
+    /// The chapter's best route laid on the map for the chapter-complete flight: a node between
+    /// each two hexes along it, shown when m_bestPathAlpha reaches it, and the camera's spline over
+    /// the hexes.
+    /// </summary>
+    void BuildBestPath() {
+        m_bestPathSprites.Clear();
+        m_bestPathCamera.Clear();
+        if(m_bestPathSpriteContainer)
+            Destroy(m_bestPathSpriteContainer);
+        m_bestPathSpriteContainer = new GameObject("Best Path");
+        m_bestPathSpriteContainer.transform.parent = gameManager.m_chapterMapNode;
+        m_mapMaterialBestPathSplineInstance = new Material(m_mapMenuAssets.m_mapMaterialBestPathSpline);
+
+        List<MapHex> route = new List<MapHex>();
+        List<MapPath> paths = PathCalculator.CalculateOptimalPaths(gameManager, gameManager.currentChapter, chapterData, profile);
+        foreach(MapPath p in paths ?? new List<MapPath>())
+            foreach(MapZone mz in p.path) {
+                MapHex h = MapZoneToMapHex(mz);
+                if(h && (route.Count == 0 || route[route.Count - 1] != h))
+                    route.Add(h);
+            }
+        for(int i = 0; i < route.Count; i++) {
+            m_bestPathCamera.Add(WorldToMapCamera(route[i].transform.localPosition));
+            if(i == 0)
+                continue;
+            BestPathNode n = new BestPathNode();
+            n.a = route[i - 1].transform;
+            n.b = route[i].transform;
+            n.alpha = (float)i / route.Count;
+            GameObject node = new GameObject("Best Path Node " + i, typeof(MeshRenderer));
+            node.renderer.sharedMaterial = m_mapMaterialBestPathSplineInstance;
+            node.transform.parent = m_bestPathSpriteContainer.transform;
+            node.transform.localPosition = (n.a.localPosition + n.b.localPosition) * 0.5f - Vector3.forward * 5.3f;
+            node.SetActive(false);
+            n.instance = node.transform;
+            m_bestPathSprites.Add(n);
+        }
     }
 
     /// <summary>

@@ -47,9 +47,18 @@ public class ChapterTests
 		// the chapter's route time, in milliseconds, on its board
 		float run = gm.m_profile.GetZoneState(1, 1, 2).time;
 		Assert.Equal((10 + 20 + 30 + 20 + 40 + run) * 1000, PlayGameServices.scores["gp_leaderboard_1"], 0);
+		// the flight over the best route, then chapter 2 opens
 		Run.Click("ButtonContinue");
 		Run.Settle();
 		Assert.Equal(GameState.ZoneSelection_ChapterComplete, gm._gameState);
+		Run.Frames(150);
+		Transform path = GameObject.Find("ChapterMap/Best Path").transform;
+		Assert.True(path.childCount >= 4);
+		Assert.NotEqual(Vector3.zero, gm._mainMenuCamera.position);
+		Run.Frames(250);
+		Assert.All(path.GetComponentsInChildren<MeshRenderer>(true), r => Assert.True(r.gameObject.activeSelf));
+		Run.Settle();
+		Assert.Equal(GameState.ChapterSelection_Unlock, gm._gameState);
 
 		// unlock-all, paid, opens the rest
 		GoogleIAB.SetPaidForTest(true);

@@ -48,6 +48,25 @@ public class MapTests
 		GameManager gm = OnTheMap();
 		Assert.Equal(1, gm.currentChapter);
 		Assert.Equal(ZoneStateLevel.VisibleAndUnlocked, gm.m_profile.GetZoneState(1, 0, 0).level);
+		// a hex a zone, the start selected with its objectives, the runner's pawn on it
+		Assert.Equal(gm._chapterData.mapZones.Count, Object.FindObjectsOfType<MapHex>().Length);
+		Assert.NotNull(GameObject.Find("UIScene/Button Play"));
+		Assert.Equal("No time yet", GameObject.Find("UIScene/Label Objective Time").GetComponent<UILabel>().text);
+		MapZone start = gm._chapterData.GetMapZone(0, 0);
+		Assert.Equal(gm.GetObjectiveText(start.objectives[0], start), GameObject.Find("UIScene").transform.Find("Label Objective Text 0").GetComponent<UILabel>().text);
+		Assert.NotNull(GameObject.Find("ChapterMap/Mesh(Clone)"));
+
+		// a drag moves the map's camera
+		float x = gm._mainMenuCamera.position.x;
+		UICamera.fallThrough.SendMessage("OnPress", true);
+		for (int i = 0; i < 5; i++)
+		{
+			UICamera.fallThrough.SendMessage("OnDrag", new Vector2(-40, 0));
+			Run.Frames(1);
+		}
+		Assert.True(gm._mainMenuCamera.position.x > x + 0.5f);
+		UICamera.fallThrough.SendMessage("OnPress", false);
+		Run.Frames(1);
 
 		MapZone locked = gm._chapterData.GetMapZone(1, 1);
 		SetZone(gm.m_profile, 1, 1, ZoneStateLevel.VisibleAndLocked);
@@ -94,6 +113,9 @@ public class MapTests
 		Run.Click("ButtonPlay");
 		Run.Settle();
 		Assert.Equal(GameState.NotEnoughTokens, gm._gameState);
+		Run.Click("ButtonBack");
+		Run.Settle();
+		Assert.Equal(GameState.ZoneSelection, gm._gameState);
 
 		SetZone(p, 2, 0, ZoneStateLevel.Completed, 30, 0, true);
 		Assert.True(gm.IsZonePlayable(finish));
