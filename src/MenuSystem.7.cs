@@ -261,7 +261,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
         foreach (MapZone zone in currentChapterData.mapZones) {
           // Picks key-gated special zones that are still visible but locked. The keys group is
           // added after the count check, so it alone cannot start this phase.
-          if (zone.type == MapZoneType.Normal || zone.keysNeeded == 0) {
+          if (zone.type == MapZoneType.None || zone.keysNeeded == 0) {
             continue;
           }
           ZoneState zoneState = profile.GetZoneState(1, zone);
@@ -282,7 +282,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
         foreach (MapZone zone in currentChapterData.mapZones) {
           // Keeps token zones already past Visible, plus any non-standard Finish zone. At least
           // two hex targets are required before the fuel group is appended.
-          if (zone.type == MapZoneType.Normal || (!zone.token && zone.type != MapZoneType.Finish)) {
+          if (zone.type == MapZoneType.None || (!zone.token && zone.type != MapZoneType.Finish)) {
             continue;
           }
           ZoneState zoneState = profile.GetZoneState(1, zone);

@@ -174,6 +174,9 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
             mp.x = hex.m_mapX;
             mp.y = hex.m_mapY;
             profile.SetMarkerPosition(gameManager.currentChapter, mp);
+            // the tutorial's hint on this hex is acted on
+            if(hex.m_highlight && m_tutorialHilightTargets.Contains(hex.m_highlight.gameObject))
+                CompleteTutorial(profile.kvpInt("tutorialRunning"));
         }
         if(m_uiZoneSelection)
             RefreshZoneSelectionUI(false);

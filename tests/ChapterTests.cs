@@ -25,7 +25,7 @@ public class ChapterTests
 		ChapterScene scene = new ChapterScene();
 		Run.Click("ButtonChapter", "1");
 		Run.Settle();
-		foreach (int[] z in new[] { new[] { 0, 0, 10 }, new[] { 1, 0, 20 }, new[] { 2, 0, 30 }, new[] { 0, 1, 40 }, new[] { 1, 2, 0 } })
+		foreach (int[] z in new[] { new[] { 1, 6, 10 }, new[] { 1, 5, 20 }, new[] { 2, 4, 30 }, new[] { 1, 3, 40 }, new[] { 1, 2, 0 } })
 		{
 			ZoneState zs = gm.m_profile.GetZoneState(1, z[0], z[1]);
 			zs.level = z[2] > 0 ? ZoneStateLevel.Completed : ZoneStateLevel.VisibleAndUnlocked;
@@ -46,7 +46,7 @@ public class ChapterTests
 		Assert.Equal(1, gm.m_profile.GetStat(Stat.CHAPTER_1_PASSED));
 		// the chapter's route time, in milliseconds, on its board
 		float run = gm.m_profile.GetZoneState(1, 1, 2).time;
-		Assert.Equal((10 + 20 + 30 + 20 + 40 + run) * 1000, PlayGameServices.scores["gp_leaderboard_1"], 0);
+		Assert.Equal((10 + 20 + 30 + 40 + run) * 1000, PlayGameServices.scores["gp_leaderboard_1"], 0);
 		// the flight over the best route, then chapter 2 opens
 		Run.Click("ButtonContinue");
 		Run.Settle();

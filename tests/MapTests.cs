@@ -47,12 +47,12 @@ public class MapTests
 	{
 		GameManager gm = OnTheMap();
 		Assert.Equal(1, gm.currentChapter);
-		Assert.Equal(ZoneStateLevel.VisibleAndUnlocked, gm.m_profile.GetZoneState(1, 0, 0).level);
+		Assert.Equal(ZoneStateLevel.VisibleAndUnlocked, gm.m_profile.GetZoneState(1, 1, 6).level);
 		// a hex a zone, the start selected with its objectives, the runner's pawn on it
 		Assert.Equal(gm._chapterData.mapZones.Count, Object.FindObjectsOfType<MapHex>().Length);
 		Assert.NotNull(GameObject.Find("UIScene/Button Play"));
 		Assert.Equal("No time yet", GameObject.Find("UIScene/Label Objective Time").GetComponent<UILabel>().text);
-		MapZone start = gm._chapterData.GetMapZone(0, 0);
+		MapZone start = gm._chapterData.GetMapZone(1, 6);
 		Assert.Equal(gm.GetObjectiveText(start.objectives[0], start), GameObject.Find("UIScene").transform.Find("Label Objective Text 0").GetComponent<UILabel>().text);
 		Assert.NotNull(GameObject.Find("ChapterMap/Mesh(Clone)"));
 
@@ -68,8 +68,8 @@ public class MapTests
 		UICamera.fallThrough.SendMessage("OnPress", false);
 		Run.Frames(1);
 
-		MapZone locked = gm._chapterData.GetMapZone(1, 1);
-		SetZone(gm.m_profile, 1, 1, ZoneStateLevel.VisibleAndLocked);
+		MapZone locked = gm._chapterData.GetMapZone(1, 3);
+		SetZone(gm.m_profile, 1, 3, ZoneStateLevel.VisibleAndLocked);
 		gm.m_profile.keys = 1;
 		Tap(gm, locked);
 		Run.Click("ButtonUnlock");
@@ -84,7 +84,7 @@ public class MapTests
 		Tap(gm, locked);
 		Run.Click("ButtonUnlock");
 		Assert.Equal(1, gm.m_profile.keys);
-		Assert.Equal(ZoneStateLevel.VisibleAndUnlocked, gm.m_profile.GetZoneState(1, 1, 1).level);
+		Assert.Equal(ZoneStateLevel.VisibleAndUnlocked, gm.m_profile.GetZoneState(1, 1, 3).level);
 
 		new ChapterScene();
 		Run.Click("ButtonPlay");
@@ -103,10 +103,10 @@ public class MapTests
 		GameManager gm = OnTheMap();
 		Profile p = gm.m_profile;
 		MapZone finish = gm._chapterData.GetMapZone(1, 2);
-		SetZone(p, 0, 0, ZoneStateLevel.Completed, 10, MapZone.ObjectiveFlag(Objective.ReachGoal) | MapZone.ObjectiveFlag(Objective.UnderParTime));
-		SetZone(p, 1, 0, ZoneStateLevel.Completed, 20);
-		SetZone(p, 2, 0, ZoneStateLevel.Completed, 30);
-		SetZone(p, 0, 1, ZoneStateLevel.Completed, 40);
+		SetZone(p, 1, 6, ZoneStateLevel.Completed, 10, MapZone.ObjectiveFlag(Objective.ReachGoal) | MapZone.ObjectiveFlag(Objective.UnderParTime));
+		SetZone(p, 1, 5, ZoneStateLevel.Completed, 20);
+		SetZone(p, 2, 4, ZoneStateLevel.Completed, 30);
+		SetZone(p, 1, 3, ZoneStateLevel.Completed, 40);
 		SetZone(p, 1, 2, ZoneStateLevel.VisibleAndUnlocked, 50);
 		Assert.False(gm.IsZonePlayable(finish));
 		Tap(gm, finish);
@@ -117,14 +117,58 @@ public class MapTests
 		Run.Settle();
 		Assert.Equal(GameState.ZoneSelection, gm._gameState);
 
-		SetZone(p, 2, 0, ZoneStateLevel.Completed, 30, 0, true);
+		SetZone(p, 2, 4, ZoneStateLevel.Completed, 30, 0, true);
 		Assert.True(gm.IsZonePlayable(finish));
 
 		int stars, maxStars;
 		gm.GetChapterStars(1, out stars, out maxStars);
 		Assert.Equal(2, stars);
-		Assert.Equal(18, maxStars);
-		// start, (1,0) to the token, back through (1,0) and (0,1) to the finish
-		Assert.Equal(10 + 20 + 30 + 20 + 40 + 50, gm.CalculateOptimalPaths(1, true));
+		Assert.Equal(21, maxStars);
+		// start, (1,5) to the token, on through the locked (1,3) to the finish
+		Assert.Equal(10 + 20 + 30 + 40 + 50, gm.CalculateOptimalPaths(1, true));
+	}
+
+	/// <summary>Plays the selected zone to its end portal and comes back to the map.</summary>
+	static void PlayToTheEnd(GameManager gm, ChapterScene scene)
+	{
+		ZoneTests.PlayFromTheMap();
+		GameObject.Find("Exit").transform.position = scene.character.transform.position;
+		scene.Touch("Exit");
+		Run.Frames(60);
+		Assert.Equal(GameState.ZoneComplete, gm._gameState);
+		Run.Click("ButtonBack");
+		Run.Settle();
+	}
+
+	[Fact]
+	public void EachTutorialPhaseOfChapterOnePointsAtItsTargetUntilItIsActedOn()
+	{
+		GameManager gm = OnTheMap();
+		ChapterScene scene = new ChapterScene();
+		UILabel text = GameObject.Find("UIScene/Tutorial Text").GetComponent<UILabel>();
+		Assert.Equal("Tap Play to run the zone", text.text);
+		PlayToTheEnd(gm, scene);
+		Assert.Equal("Tap the next zone to select it", text.text);
+		Tap(gm, gm._chapterData.GetMapZone(1, 5));
+		Assert.Equal(2, gm.m_profile.kvpInt("tutorialComplete"));
+
+		PlayToTheEnd(gm, scene);
+		Assert.Equal("Two ways lead on: tap one of them", text.text);
+		Tap(gm, gm._chapterData.GetMapZone(2, 4));
+		Assert.Equal(3, gm.m_profile.kvpInt("tutorialComplete"));
+
+		PlayToTheEnd(gm, scene);
+		Assert.Equal(ZoneStateLevel.VisibleAndLocked, gm.m_profile.GetZoneState(1, 1, 3).level);
+		Assert.Equal("Locked zones open with keys: tap one, then Unlock", text.text);
+		Tap(gm, gm._chapterData.GetMapZone(1, 3));
+		Assert.Equal(4, gm.m_profile.kvpInt("tutorialComplete"));
+
+		Run.Click("ButtonBack");
+		Run.Settle();
+		Run.Click("ButtonChapter", "1");
+		Run.Settle();
+		Assert.Equal("Fuel containers open the exit: collect them all", text.text);
+		Tap(gm, gm._chapterData.GetMapZone(1, 2));
+		Assert.Equal(5, gm.m_profile.kvpInt("tutorialComplete"));
 	}
 }

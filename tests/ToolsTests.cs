@@ -28,10 +28,10 @@ public class ToolsTests
 		Run.Click("ButtonChapter", "1");
 		Run.Settle();
 		Run.Click("DevUnlockZones");
-		Assert.Equal(ZoneStateLevel.Completed, gm.m_profile.GetZoneState(1, 1, 1).level);
+		Assert.Equal(ZoneStateLevel.Completed, gm.m_profile.GetZoneState(1, 1, 3).level);
 		Run.Click("DevResetZones");
-		Assert.Equal(ZoneStateLevel.Hidden, gm.m_profile.GetZoneState(1, 1, 1).level);
-		Assert.Equal(ZoneStateLevel.VisibleAndUnlocked, gm.m_profile.GetZoneState(1, 0, 0).level);
+		Assert.Equal(ZoneStateLevel.Hidden, gm.m_profile.GetZoneState(1, 1, 3).level);
+		Assert.Equal(ZoneStateLevel.VisibleAndUnlocked, gm.m_profile.GetZoneState(1, 1, 6).level);
 
 		Run.Click("DevGrantAllAchievements");
 		Assert.True(gm.m_profile.HasAchievement(Achievement.APEMAN));

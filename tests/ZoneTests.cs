@@ -58,13 +58,13 @@ public class ZoneTests
 		scene.Touch("Exit");
 		Run.Frames(800);
 		Assert.Equal(GameState.ZoneComplete, gm._gameState);
-		ZoneState zs = gm.m_profile.GetZoneState(1, 0, 0);
+		ZoneState zs = gm.m_profile.GetZoneState(1, 1, 6);
 		Assert.Equal(ZoneStateLevel.Completed, zs.level);
 		// the gem and 100 for each of the three new stars, as the screen counts them
 		Assert.Equal(301, gm.m_profile.crystals);
 		Assert.Equal(JALTAVELUtility.FormatCredits(301), GameObject.Find("UIScene/Label Profit").GetComponent<UILabel>().text);
 		Assert.Equal(3, System.Array.FindAll(Object.FindObjectsOfType<UILabel>(), l => l.name == "Label Bonus(Clone)").Length);
-		Assert.Equal(ZoneStateLevel.VisibleAndUnlocked, gm.m_profile.GetZoneState(1, 1, 0).level);
+		Assert.Equal(ZoneStateLevel.VisibleAndUnlocked, gm.m_profile.GetZoneState(1, 1, 5).level);
 	}
 
 	[Fact]
