@@ -240,6 +240,8 @@ public class ZoneTests
 		Assert.Equal("whoosh", gm.GetComponents<AudioSource>()[1].lastPlayed.name);
 		Run.Frames(30);
 		Assert.Equal(GameManager.Notification.TutorialTouchHide, last);
+		new GameObject("Hook").AddComponent<SwingTarget>().StartSwing();
+		Assert.DoesNotContain(Run.Log, l => l.Contains("has no receiver"));
 
 		Run.Click("ButtonPause");
 		Run.Click("ButtonRestartZone");
