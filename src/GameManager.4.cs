@@ -48,13 +48,6 @@ public partial class GameManager : MonoBehaviour
 	public bool NotifyItemBought(string id)
 	{
 		ShopEntry se = shop.GetItem(id);
-		// an owned runner is made active again for free
-		if (se.type == ShopEntry.ItemType.Activable && m_profile.GetItemLevel(id) > 0)
-		{
-			m_profile.ActivateItem(id);
-			m_profile.SaveProfile();
-			return true;
-		}
 		int cost;
 		if (!CanPay(se, false, out cost))
 			return false;

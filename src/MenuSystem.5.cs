@@ -880,6 +880,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     }
 
     private void UpdateShopUI() {
+        EnsureShopUI();
         if(m_uiShopDisabled) {
             return;
         }

@@ -123,9 +123,6 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     }
 
     /// <summary>
-    /// The hex drawn nearest a tap, within a hex's size on screen; the selection stays otherwise.
-    /// </summary>
-    /// <summary>
     /// A drag on the map, handed on by NGUI's fall-through: its movement, in map units at the
     /// default zoom, is queued for the camera.
     /// </summary>
@@ -139,6 +136,9 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
         m_mapDragging = true;
     }
 
+    /// <summary>
+    /// The hex drawn nearest a tap, within a hex's size on screen; the selection stays otherwise.
+    /// </summary>
     MapHex PickHex(Vector2 screenPos) {
         Camera cam = mainMenuCamera ? mainMenuCamera.GetComponent<Camera>() : null;
         MapHex picked = m_selectedHex;

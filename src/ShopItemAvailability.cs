@@ -13,6 +13,6 @@ public enum ShopItemAvailability {
 	MAXED_OUT = 5,				// Item cannot be upgraded
 	CAN_BE_ACTIVATED = 6,		// Item is a one-time-use-per-level powerup that can be activated
 	IS_ACTIVE = 7,				// Item is a one-time-use-per-level powerup that is active
-	SELECTED_SKIN = 8,			// Owned activable item that is the active one
-	PURCHASED_SKIN = 9			// Owned activable item that is not active
+	SELECTED_SKIN = IS_ACTIVE,			// Owned activable item that is the active one
+	PURCHASED_SKIN = CAN_BE_ACTIVATED	// Owned activable item that is not active
 }

@@ -49,10 +49,25 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void ResetGameWipesTheProfileAndQuitAsksFirst()
+	public void InfoShowsTheVersionCreditsScrollFromTheTopResetGameWipesTheProfileAndQuitAsksFirst()
 	{
 		Run.Fresh();
 		GameManager gm = Run.Start();
+		Run.Click("ButtonInfo");
+		Run.Settle();
+		Assert.Equal("1.0.0f60", GameObject.Find("UIScene/Panel Info/Version Info/Version Info Label").GetComponent<UILabel>().text);
+		Transform scroll = GameObject.Find("UIScene").transform.Find("Panel Credits/Credits Scroll");
+		scroll.localPosition = new Vector3(0, 350, 0);
+		Run.Click("ButtonCredits");
+		Run.Settle();
+		Assert.Equal(GameState.Credits, gm._gameState);
+		Assert.Equal(Vector3.zero, scroll.localPosition);
+		Run.Click("ButtonBack");
+		Run.Settle();
+		Run.Click("ButtonBack");
+		Run.Settle();
+		Assert.Equal(GameState.MainMenu, gm._gameState);
+
 		gm.m_profile.crystals = 50;
 		Run.Click("ButtonSettings");
 		Run.Settle();

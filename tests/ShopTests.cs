@@ -54,15 +54,21 @@ public class ShopTests
 		Run.Settle();
 		Assert.Equal(GameState.Shop, gm._gameState);
 
-		// a bought runner, then the first one, are each made active
+		// a bought runner is made active; an owned one is activated from its row for free
 		gm.m_profile.crystals = 11000;
-		Run.Click("ButtonBuy", null, Row(gm, "Grid Shop", "CHARACTER_2"));
+		GameObject first = Row(gm, "Grid Shop", "CHARACTER_1"), second = Row(gm, "Grid Shop", "CHARACTER_2");
+		Run.Click("ButtonBuy", null, first);
+		Run.Click("ButtonBuy", null, second);
 		Assert.Equal("CHARACTER_2", gm.m_profile.activeCharacter);
-		Run.Click("ButtonBuy", null, Row(gm, "Grid Shop", "CHARACTER_1"));
+		Assert.False(second.transform.Find("Buy/Button").gameObject.activeSelf);
+		Assert.Equal(Locale.GetInstance().GetText("ID_SHOP_ACTIVATE"), Text(first, "Buy/Button/Label"));
+		Run.Click("ButtonBuy", null, first);
 		Assert.Equal("CHARACTER_1", gm.m_profile.activeCharacter);
-		Run.Click("ButtonBuy", null, Row(gm, "Grid Shop", "CHARACTER_2"));
+		Assert.Equal(Locale.GetInstance().GetText("ID_SHOP_ACTIVATE"), Text(second, "Buy/Button/Label"));
+		Run.Click("ButtonBuy", null, second);
 		Assert.Equal("CHARACTER_2", gm.m_profile.activeCharacter);
 		Assert.Equal(1000, gm.m_profile.crystals);
+		Run.Frames(60);
 
 		// what was bought is in the saved profile
 		Run.Fresh(Application.persistentDataPath);
@@ -78,6 +84,7 @@ public class ShopTests
 		PlayerPrefs.SetInt("age_check_passed", 1);
 		Run.Click("ButtonGetMoreGems");
 		Run.Settle();
+		Assert.Equal("Handful of gems", Text(Row(gm, "Grid GemShop", "GEMSET_1"), "Label Title"));
 		Run.Click("ButtonBuyGems", null, Row(gm, "Grid GemShop", "GEMSET_1"));
 		Run.Settle();
 		Assert.Equal(GameState.DialogIAPFailed, gm._gameState);

@@ -9,13 +9,9 @@ public class ToolsTests
 	{
 		Run.Fresh();
 		GameManager gm = Run.Start();
-		Run.Click("ButtonShop");
-		Run.Settle();
 		Run.Click("DevGiveGems");
 		Assert.Equal(4000, gm.m_profile.crystals);
 		Assert.Equal(JALTAVELUtility.FormatCredits(4000), GameObject.Find("UIScene/Label Shop Gems").GetComponent<UILabel>().text);
-		Run.Click("ButtonBack");
-		Run.Settle();
 		Run.Click("ButtonChapterMenu");
 		Run.Settle();
 		Run.Click("DevUnlockChapters");

@@ -42,7 +42,7 @@ public static class UIScene
 		"Panel Endless/Container/Group Endless Login FB", "Panel Endless/Container Background:UILayout",
 		"Panel Endless/Container/Draggable Panel:UIDraggablePanel", "Panel Endless/Container/Draggable Panel/Leaderboard Grid:UIGrid",
 		"Panel Endless Invite/Container/Draggable Panel:UIDraggablePanel", "Panel Endless Invite/Container/Draggable Panel/Leaderboard Grid:UIGrid",
-		"Panel Endless Invite/Container Background:UILayout", "Panel Info/Version Info/Version Info Label",
+		"Panel Endless Invite/Container Background:UILayout", "Panel Info/Version Info/Version Info Label:UILabel", "Panel Credits/Credits Scroll:UIPanel,UIDraggablePanel",
 		"Panel Ingame/Hearts/Heart 01/Heart Sprite", "Panel Ingame/Hearts/Heart 01/Shield Scale/Shield Sprite",
 		"Panel Ingame/Hearts/Heart 02/Heart Sprite", "Panel Ingame/Hearts/Heart 02/Shield Scale/Shield Sprite",
 		"Panel Ingame/Hearts/Heart 03/Heart Sprite", "Panel Ingame/Hearts/Heart 03/Shield Scale/Shield Sprite",
