@@ -76,16 +76,12 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Whether the purchase or recharge is on sale and affordable; too dear opens not-enough-gems.
+	/// Whether the purchase or recharge is on sale and affordable; the shop's buttons open
+	/// not-enough-gems before they get here.
 	/// </summary>
 	bool CanPay(ShopEntry se, bool recharge, out int cost)
 	{
 		ShopItemAvailability avail = shop.GetAvailability(m_profile, se, recharge, out cost);
-		if (avail == ShopItemAvailability.PURCHASE_CANNOT_AFFORD || avail == ShopItemAvailability.UPGRADE_CANNOT_AFFORD)
-		{
-			PushPreviousGameState(_gameState);
-			SetPendingGameStateWithDefaultFade(GameState.NotEnoughGems);
-		}
 		return avail == ShopItemAvailability.PURCHASE_AVAILABLE || avail == ShopItemAvailability.UPGRADE_AVAILABLE;
 	}
 
