@@ -504,7 +504,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		if (_gameState != GameState.Running || !(m_reverseGravity ? trigger.m_reverseToNormal : trigger.m_normalToReverse))
 			return false;
-		ToggleGravity(true);
+		NotifyToggleGravity(true);
 		float voice = Random.value;
 		if (voice < trigger.m_characterVOPropabilityHappy)
 			NotifyEvent("PlayCharacterHappy");
@@ -532,11 +532,6 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	public void NotifyToggleGravity(bool ingame)
-	{
-		ToggleGravity(ingame);
-	}
-
-	void ToggleGravity(bool ingame)
 	{
 		if (m_reverseGravity)
 			SetNormalGravity(ingame);

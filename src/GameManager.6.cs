@@ -299,7 +299,7 @@ public partial class GameManager : MonoBehaviour
 
 	public void ToggleReverseGravity()
 	{
-		ToggleGravity(true);
+		NotifyToggleGravity(true);
 	}
 
 	public void CheatKill()
