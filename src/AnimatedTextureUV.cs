@@ -44,7 +44,7 @@ public class AnimatedTextureUV : MonoBehaviour
 	{
 		m_time += Time.deltaTime * m_framesPerSecond;
 
-		if (m_time >= m_uvAnimationTileX * m_uvAnimationTileY)
+		if (m_loop && m_time >= m_uvAnimationTileX * m_uvAnimationTileY)
 		{
 			m_time -= m_uvAnimationTileX * m_uvAnimationTileY;
 		}

@@ -25,6 +25,7 @@ public class Breakable : JALTAVELMonoBehaviour
 					if (c) {
 						c.NotifyJustBrokeSomething(this, c.rigidbody.velocity);
 					}
+					break;
 				}
 			}
 		}

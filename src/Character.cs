@@ -1538,7 +1538,7 @@ public class Character : BaseObject
 				if (timeSinceJump == 0.0f)
 				{
 					// Make smooth by 1 frame
-					m_transform.position = m_transform.position + Vector3.up * targetJumpVelocity * Time.deltaTime * gravitySign;
+					m_transform.position = m_transform.position + Vector3.up * targetJumpVelocity * Time.deltaTime;
 				}
 			}
 		}
@@ -1854,7 +1854,7 @@ public class Character : BaseObject
 
 		// Snap out rotation and position to the new coordinates (no slerp)
 		SnapGravityRotation();
-		m_rotationBase = Quaternion.Inverse(m_rotationGravity) * newRot;
+		m_rotationBase = newRot * Quaternion.Inverse(m_rotationGravity);
 		SetRotation(newRot);
 		ReleaseSwing();
 

@@ -198,6 +198,7 @@ public class CrystalSpline : PostGeneratorProcessor
 		   ) return TypeToPrefab(m_baseTypeEasy);
 		
 		if(diff == MapZoneDifficulty.Normal) return TypeToPrefab(m_baseTypeNormal);
+		if(diff == MapZoneDifficulty.Tournament) return TypeToPrefab(m_baseTypeTournament);
 		return TypeToPrefab(m_baseTypeHard);
 	}
 	
@@ -210,6 +211,7 @@ public class CrystalSpline : PostGeneratorProcessor
 		   ) return TypeToPrefab(m_endTypeEasy);
 		
 		if(diff == MapZoneDifficulty.Normal) return TypeToPrefab(m_endTypeNormal);
+		if(diff == MapZoneDifficulty.Tournament) return TypeToPrefab(m_endTypeTournament);
 		return TypeToPrefab(m_endTypeHard);
 	}
 	

@@ -47,7 +47,8 @@ public class FollowingCamera : JALTAVELMonoBehaviour
 			if(m_targetOverride == Vector3.zero && target)
 			{
 				m_cachedTargetPos = target.position;
-				m_cachedTargetVelocity = target.rigidbody.velocity;
+				if(target.rigidbody)
+					m_cachedTargetVelocity = target.rigidbody.velocity;
 				m_cachedTargetTime = Time.time;
 			}
 		}
@@ -61,7 +62,8 @@ public class FollowingCamera : JALTAVELMonoBehaviour
 			if(m_targetOverrideObject == null && target)
 			{
 				m_cachedTargetPos = target.position;
-				m_cachedTargetVelocity = target.rigidbody.velocity;
+				if(target.rigidbody)
+					m_cachedTargetVelocity = target.rigidbody.velocity;
 				m_cachedTargetTime = Time.time;
 			}
 		}

@@ -93,7 +93,7 @@ public class GameData : ScriptableObject
 
     internal int GetChapterCount()
     {
-        for (int i = 1; i < 10; i++)
+        for (int i = 1; i <= 10; i++)
         {
             if (GetChapterData_("Chapter" + i) == null)
                 return i - 1;

@@ -10,6 +10,8 @@ public class LevelGenerator
 	protected int m_counter;
 	protected GameObject m_blockContainer;
 	protected GameObject m_vistaContainer;
+	// the vista's material copies and background mesh, destroyed with it
+	protected List<Object> m_vistaAssets = new List<Object>();
 	
 	public GameObject vistaContainer
 	{
@@ -71,6 +73,9 @@ public class LevelGenerator
 	{
 		GameObject.Destroy(m_blockContainer);
 		GameObject.Destroy(m_vistaContainer);
+		foreach (Object asset in m_vistaAssets)
+			Object.Destroy(asset);
+		m_vistaAssets.Clear();
 
 		m_levelBlocks.Clear();
 		m_checkPoints.Clear();
@@ -151,9 +156,11 @@ public class LevelGenerator
 		
 			for (int n = 0; n < total; ++n)
 			{
-				// May return null if no block fits the previous connector; that null is added as
-				// is.
+				// Null if no block fits the previous connector or the count limits; the sequence
+				// then ends with the end block.
 				block = GetRandomBlock(normalBlocks, blocks, false);
+				if (block == null)
+					break;
 				blocks.Add(block);
 			}
 
@@ -363,6 +370,7 @@ public class LevelGenerator
 				// One material copy per layer, shared by all its tiles, so changes to it do not
 				// touch the source asset.
 				shared = new Material(layer.material);
+				m_vistaAssets.Add(shared);
 			}
 			
 			foreach (var block in m_levelBlocks)
@@ -400,12 +408,14 @@ public class LevelGenerator
 				while (x < beginX)
 				{
 					Transform blockPrefab = blocks[SimpleRandom.Range(0, blocks.Count)];
+					// Each column is tiled up from the block's start height.
+					float y = yStart;
 					
 					if (col > 0 || !layer.omitFirstBlock)
 					{
-						while (yStart < beginY)
+						while (y < beginY)
 						{
-							Transform newBlock = GameObject.Instantiate(blockPrefab, new Vector3(x, yStart, layer.depth), Quaternion.identity) as Transform;
+							Transform newBlock = GameObject.Instantiate(blockPrefab, new Vector3(x, y, layer.depth), Quaternion.identity) as Transform;
 							
 							newBlock.transform.parent = m_vistaContainer.transform;
 							newBlock.transform.localScale = new Vector3(layer.scale, layer.scale, 1);
@@ -422,7 +432,7 @@ public class LevelGenerator
 									
 							row++;
 
-							yStart += size;
+							y += size;
 							
 							//continue tiling if no (vertical) wrapping is needed
 							if ( layer.noVerticalWrap)
@@ -464,6 +474,7 @@ public class LevelGenerator
 			float ratio = (xLength / height) * vScale;
 
 			Mesh m = new Mesh();
+			m_vistaAssets.Add(m);
 			Vector3 xStart = Vector3.right * xFrom;
 			Vector3 xEnd = Vector3.right * xTo;
 			Vector3 yAdvance = Vector3.up * height * 0.5f;

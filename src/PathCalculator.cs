@@ -72,8 +72,9 @@ public class PathCalculator
         List<MapPath> bestPath = null;
 
         // Tries every ordered choice of the needed number of token zones between start and finish
-        // and keeps the cheapest.
-        TravellingSalesMan(indices, 0, csc.neededTokens, intermediateMzs, start, end, paths, ref bestLen, ref bestPath);
+        // and keeps the cheapest; a chapter that needs no tokens has no such route.
+        if (csc.neededTokens > 0)
+            TravellingSalesMan(indices, 0, csc.neededTokens, intermediateMzs, start, end, paths, ref bestLen, ref bestPath);
 
         // Fix the orientation of the subsequent paths
         if (bestPath != null)

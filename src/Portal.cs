@@ -160,8 +160,8 @@ public class Portal : JALTAVELMonoBehaviour {
         
         // Keeps the object's rotation relative to the portal: removes the entry frame, applies the
         // exit frame.
-        Quaternion newRot = go.transform.rotation * Quaternion.Inverse( transform.rotation )
-            * outputPortal.transform.rotation;
+        Quaternion newRot = outputPortal.transform.rotation * Quaternion.Inverse( transform.rotation )
+            * go.transform.rotation;
         
         if (outputPortal.m_forceUpStraight) {
             newRot = Quaternion.identity;
@@ -229,7 +229,8 @@ public class Portal : JALTAVELMonoBehaviour {
         }
         
         go.rigidbody.isKinematic = false;
-        if (character) character.Teleport(newPos, newRot, newVel);
+        Character teleported = go.GetComponent<Character>();
+        if (teleported) teleported.Teleport(newPos, newRot, newVel);
         else {
             go.transform.position = newPos;
             go.transform.rotation = newRot;

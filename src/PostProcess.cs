@@ -72,6 +72,13 @@ public class PostProcess : JALTAVELMonoBehaviour
 	{
 		CreateMaterials();
 	}
+
+	// The runtime material and mesh are not saved with the scene, so they go with this component.
+	void OnDestroy()
+	{
+		Destroy(m_postProcessMaterial);
+		Destroy(mesh);
+	}
 	
 	// Update is called once per frame
 	public void LateUpdate () 

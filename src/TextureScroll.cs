@@ -94,13 +94,10 @@ public class TextureScroll : MonoBehaviour
 					}
 					
 					Renderer renderer = this.renderer;
-					if (renderer != null)
-					{
-						// Invisible renderers skip the material writes but the offset still
-						// advances, so scrolling continues smoothly once visible.
-						if (!renderer.isVisible)
-							return;
-					}
+					// Missing or invisible renderers skip the material writes but the offset still
+					// advances, so scrolling continues smoothly once visible.
+					if (renderer == null || !renderer.isVisible)
+						return;
 									
 					for (int i = 0; i < m_parameters.Length; ++i)
 					{
