@@ -114,6 +114,10 @@ public class DebugMenu : JALTAVELMonoBehaviour
 				m_scrollPosition = new Vector2(0.0f, (scrollViewHeight - boxSize.y) * Mathf.Clamp( m_controllerSelectionIndex - 1, 0, m_selectionCount - 2)) / (m_selectionCount-2);
 			}
 
+			// The buttons sit in a scroll view inside a box centred on the screen.
+			GUILayout.BeginArea(new Rect((Screen.width - boxSize.x) * 0.5f, (Screen.height - boxSize.y) * 0.5f, boxSize.x, boxSize.y));
+			m_scrollPosition = GUILayout.BeginScrollView(m_scrollPosition);
+
 			/////////////////
 			// Show FPS
 			if (GUILayout.Button( m_fpsCounter != null ? "Hide FPS" : "Show FPS", m_controllerSelectionIndex == stageCount ? m_buttonSelected : m_buttonNormal, new GUILayoutOption[] { button_HeightOption } ) || (m_controllerSelectionIndex == stageCount && m_controlSelect) )
@@ -144,7 +148,6 @@ public class DebugMenu : JALTAVELMonoBehaviour
 					m_controlSelect = false;
 					m_simulateLowFPS = !m_simulateLowFPS;
 				}
-				++stageCount;
 			}
 			// This increment runs even when the low-FPS button is skipped, so later indices do not
 			// shift.

@@ -47,11 +47,11 @@ public class LeaderBoard
     {
         if (ascending)
         {
-            entries.Sort((x, y) => (int)((x.score - y.score) * 100));
+            entries.Sort((x, y) => x.score.CompareTo(y.score));
         }
         else
         {
-            entries.Sort((x, y) => (int)((y.score - x.score) * 100));
+            entries.Sort((x, y) => y.score.CompareTo(x.score));
         }
     }
 

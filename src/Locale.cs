@@ -113,13 +113,12 @@ public class Locale
 			// Format errors return a placeholder instead of throwing.
 			text = "ERROR: ID '" + id + "' mismatching parameter index";
 			
-			string help = e.Message + "\nText ID='" + id + "' Value='" + text + "' with " + objs.Length + " parameters: ";
+			string help = e.Message + "\nText ID='" + id + "' Value='" + GetText(id) + "' with " + objs.Length + " parameters: ";
 			for (int i = 0; i < objs.Length; ++i)
 			{
 				if (i > 0)
 					help += ", ";
-				// Null arguments would throw here.
-				help += "'" + objs[i].ToString() + "'";
+				help += "'" + objs[i] + "'";
 			}
 			
 			Debug.LogError(help);

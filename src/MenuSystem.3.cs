@@ -528,9 +528,12 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 	{
 		Texture tex;
 		// Only a cache hit assigns the texture at once. On a miss the loader fills the cache, but
-		// a repeated miss for the same id before the download ends starts another download.
+		// a repeated miss for the same id before the download ends starts another download. A
+		// reused row shows no picture until its own one has loaded.
+		m_fbTextureWanted[texture] = id;
 		if(!m_fbTextureCache.TryGetValue(id, out tex))
 		{
+			texture.mainTexture = null;
 			StartCoroutine(ProfilePictureLoader(texture, id));
 		}
 		else
@@ -548,12 +551,13 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		
 		yield return www;
 		
-		// A failed download leaves the cache without this id, so the next refresh tries again and
-		// the widget keeps its previous texture.
+		// A failed download leaves the cache without this id, so the next refresh tries again; a
+		// row reused for another id meanwhile keeps that one's picture.
 		if(string.IsNullOrEmpty(www.error))
 		{
 			var tex = www.texture;
-			texture.mainTexture = tex;
+			if(m_fbTextureWanted[texture] == id)
+				texture.mainTexture = tex;
 			m_fbTextureCache[id] = tex;
 		}
 	}

@@ -422,6 +422,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		// Make sure all ui elements are initialized
 		EnsureZoneSelectionUIBuilt();
 
+		Destroy(m_mapPlaneHighlightMaterial);
 		m_mapPlaneHighlightMaterial = new Material( m_mapMenuAssets.m_mapPlaneMaterialCompleted );
 		m_mapPlaneHighlightMaterial.SetColor( "_TintColor", Color.white );
 
@@ -467,6 +468,9 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 						Debug.DebugBreak();
 					}
 
+					// The previous chapter's background goes.
+					if(m_mapBackground)
+						Destroy(m_mapBackground.gameObject);
 					m_mapBackground = Instantiate( bgTemplate ) as Transform;
 					// The prefab's local position is kept across reparenting, so its authored z
 					// survives. Only x and y are recentred afterwards.

@@ -798,7 +798,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		int distanceInt = Mathf.RoundToInt(m_currentEndlessDistance * 10f);
 		if (m_lastEndlessDistanceInt != distanceInt)
 		{
-			m_ingameTextEndlessDistance.text = string.Format("{0:0.0} m", distanceInt * noiseWavelength);
+			m_ingameTextEndlessDistance.text = string.Format("{0:0.0} m", distanceInt * 0.1f);
 			m_lastEndlessDistanceInt = distanceInt;						
 		}
 		int timeInt = Mathf.RoundToInt(gameSession.m_endlessTime);
@@ -854,7 +854,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		
 		m_ingameTextEndlessFriendScore.color = new Color(1f, 1f, 1f, alpha);
 		m_ingameTextEndlessFriendScore.text = le.displayName + "\n" + JALTAVELUtility.FormatDistance1(le.score);
-		v.x = Mathf.Clamp(v.x, noiseWavelength, 0.9f);
+		v.x = Mathf.Clamp(v.x, 0.1f, 0.9f);
 		m_ingameTextEndlessFriendScore.transform.position = uiCamera.ViewportToWorldPoint(v);
 	}
 	

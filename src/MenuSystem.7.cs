@@ -6,7 +6,7 @@ using System.Collections.Generic;
 public partial class MenuSystem : JALTAVELMonoBehaviour {
   
   private void ShowHealtProgressBars(bool reallyShow) {
-    bool show = true;
+    bool show = reallyShow;
     int shieldTotal = profile.shields;
     int shieldCur = shieldTotal;
     int hitpointsTotal = character.hitpoints;

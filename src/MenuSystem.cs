@@ -470,6 +470,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     float                       m_chapterSelectionCurrentAlpha = 0;
     
     protected Dictionary< string, Texture > m_fbTextureCache    = new Dictionary< string, Texture >();
+    protected Dictionary< UITexture, string > m_fbTextureWanted = new Dictionary< UITexture, string >();	// the id each picture shows
     protected float                 m_lastTimeUsedControllerToMove      = 0;
     static Dictionary< string, int > dq;
 }

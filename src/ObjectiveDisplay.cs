@@ -77,6 +77,7 @@ public class ObjectiveDisplay : JALTAVELMonoBehaviour
         {
             case GameState.ZoneSelection:
             case GameState.Paused:
+            case GameState.Starting:
             case GameState.Running:
                 if (!IsValidGameState(newState))
                 {
@@ -297,10 +298,11 @@ public class ObjectiveDisplay : JALTAVELMonoBehaviour
                 tp.method = UITweener.Method.EaseInOut;
                 while (tp.enabled)
                 {
-                    // A snap request while tweening places the panel at the target directly; the
-                    // tween is left to finish on its own.
+                    // A snap request while tweening stops the tween and places the panel at the
+                    // target directly.
                     if (m_snap)
                     {
+                        tp.enabled = false;
                         Vector3 pos = Vector3.up * targetY;
                         m_objectivesContainer.transform.localPosition = pos;
                         break;

@@ -109,7 +109,8 @@ public class UIAnchorEx : UIAnchorBase
             this.uiCamera = NGUITools.FindCameraForLayer(base.gameObject.layer);
         }
 
-        if (this.mReference || this.uiCamera)
+        // The screen offset and the edges without a reference are measured through the camera.
+        if (this.uiCamera)
         {
             if (this.mTrans)
             {

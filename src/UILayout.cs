@@ -179,15 +179,20 @@ public class UILayout : UIAnchorBase
         worldDown.y = referenceBoundsDown.center.y + referenceBoundsDown.extents.y;
       }
 
+      // The vertical spans below are read from worldLeft and worldRight.
+      worldLeft.y = worldUp.y;
+      worldRight.y = worldDown.y;
+
       // Right and Left references:
       if (referenceLeft && m_affectHorizontal)
       {
-        // Bounds already measured for up or down are reused rather than computed again.
-        if (referenceLeft == referenceUp)
+        // Bounds already measured for up or down are reused rather than computed again; those are
+        // measured only when the vertical axis is affected.
+        if (referenceLeft == referenceUp && m_affectVertical)
         {
           referenceBoundsLeft = referenceBoundsUp;
         }
-        else if (referenceLeft == referenceDown)
+        else if (referenceLeft == referenceDown && m_affectVertical)
         {
           referenceBoundsLeft = referenceBoundsDown;
         }
@@ -210,11 +215,11 @@ public class UILayout : UIAnchorBase
 
       if (referenceRight && referenceRight != referenceLeft && m_affectHorizontal)
       {
-        if (referenceRight == referenceUp)
+        if (referenceRight == referenceUp && m_affectVertical)
         {
           referenceBoundsRight = referenceBoundsUp;
         }
-        else if (referenceRight == referenceDown)
+        else if (referenceRight == referenceDown && m_affectVertical)
         {
           referenceBoundsRight = referenceBoundsDown;
         }

@@ -220,6 +220,7 @@ public class UIList : MonoBehaviour
 		if (runtimeDistribution>0){
 			return;
 		}
+		runtimeDistribution=originalDistribution;
 		if (useAtlasScaling)
 		{
 			UIAtlas atlas=null;

@@ -66,10 +66,10 @@ public class UIScale : UIAnchorBase
 				Texture tex = texture.mainTexture;
 				if (tex) {
 					if (m_retainHeightForTexture) {
-						float aspectRatio = width / height;
+						float aspectRatio = (float)tex.width / tex.height;
 						width = m_height * aspectRatio;
 					} else {
-						float aspectRatio = height / width;
+						float aspectRatio = (float)tex.height / tex.width;
 						height = m_width * aspectRatio;
 					}
 				}
