@@ -68,5 +68,10 @@ public class ChapterTests
 		Assert.True(gm.m_profile.IsChapterUnlocked(2));
 		Assert.False(gm.canUnlockChapters);
 		Assert.Equal(2, gm.latestUnlockedChapter);
+
+		// nine chapters are all counted, and no tenth
+		for (int i = 3; i <= 9; i++)
+			gm.m_gameData.m_chapterData.Add(new ChapterData { name = "Chapter" + i });
+		Assert.Equal(9, gm.m_gameData.GetChapterCount());
 	}
 }

@@ -126,6 +126,9 @@ public class MapTests
 		Assert.Equal(21, maxStars);
 		// start, (1,5) to the token, on through the locked (1,3) to the finish
 		Assert.Equal(10 + 20 + 30 + 40 + 50, gm.CalculateOptimalPaths(1, true));
+		// a chapter that needs no tokens has no route through them
+		gm._chapterData.tokens = 0;
+		Assert.Equal(0, gm.CalculateOptimalPaths(1, true));
 	}
 
 	/// <summary>Plays the selected zone to its end portal and comes back to the map.</summary>

@@ -111,5 +111,18 @@ public class TournamentTests
 		Assert.Equal(100, gm.currentChapter);
 		MapZone start = gm._chapterData.mapZones.Find(z => z.type == MapZoneType.Start);
 		Assert.True(gm.IsZonePlayable(start));
+
+		// a tournament zone's crystal spline places its tournament types
+		CrystalSpline spline = new GameObject("Spline").AddComponent<CrystalSpline>();
+		spline.m_crystalPrefab = new GameObject("Gem").transform;
+		spline.m_crystalPrefab2 = new GameObject("Tournament gem").transform;
+		spline.m_crystalPrefab3 = new GameObject("Tournament end gem").transform;
+		spline.m_baseTypeEasy = spline.m_endTypeEasy = CrystalSpline.CrystalType.Crystal1;
+		spline.m_baseTypeTournament = CrystalSpline.CrystalType.Crystal2;
+		spline.m_endTypeTournament = CrystalSpline.CrystalType.Crystal3;
+		spline.m_handle4 = new Vector3(3, 0, 0);
+		System.Collections.Generic.List<string> placed = new System.Collections.Generic.List<string>();
+		spline.Generate(MapZoneDifficulty.Tournament, (prefab, s, pos) => { placed.Add(prefab.name); return Object.Instantiate(prefab) as Transform; });
+		Assert.Equal(new[] { "Tournament gem", "Tournament gem", "Tournament gem", "Tournament end gem" }, placed);
 	}
 }

@@ -68,11 +68,66 @@ public class ZoneTests
 	}
 
 	[Fact]
+	public void TheLevelTilesEveryVistaColumnEndsWhenNoBlockFitsAndItsObjectsAnimateBreakAndTeleport()
+	{
+		Run.Fresh();
+		GameManager gm = Run.Start();
+		ChapterScene scene = new ChapterScene();
+		ZoneDataContainer zone = Object.FindObjectOfType<ZoneData>().data;
+		zone.m_vistaSettings = ScriptableObject.CreateInstance<VistaSettings>();
+		zone.m_vistaSettings.m_blocks.Add(new GameObject("Tile").transform);
+		zone.m_vistaSettings.m_layers.Add(new VistaLayer { separation = 5, separationMax = 5 });
+		// the run block fits once: the second pick finds none and the end block follows
+		zone.m_MinBlocks = zone.m_MaxBlocks = 2;
+		zone.m_probabilities[1].maxCount = 1;
+		Run.Click("ButtonChapterMenu");
+		Run.Settle();
+		Run.Click("ButtonChapter", "1");
+		Run.Settle();
+		PlayFromTheMap();
+		Assert.Equal(GameState.Running, gm._gameState);
+		Assert.Equal(30, GameObject.Find("Exit").transform.position.x - 5, 3);
+		// columns every 5 up to the end block at 30, each two tiles high
+		Transform vista = GameObject.Find("_GeneratedVista_zone1").transform;
+		int tiles = 0;
+		for (int i = 0; i < vista.childCount; i++)
+			if (vista.GetChild(i).name.StartsWith("Vista00"))
+				tiles++;
+		Assert.Equal(12, tiles);
+
+		GameObject flash = new GameObject("Flash", typeof(MeshRenderer));
+		AnimatedTextureUV frames = flash.AddComponent<AnimatedTextureUV>();
+		frames.m_uvAnimationTileX = frames.m_uvAnimationTileY = 2;
+		new GameObject("Belt").AddComponent<TextureScroll>();
+
+		Breakable crate = new GameObject("Crate", typeof(BoxCollider)).AddComponent<Breakable>();
+		crate.m_breakEffect = new GameObject("Splinters").transform;
+		ContactPoint contact = new ContactPoint { normal = Vector3.left };
+		crate.OnCollisionEnter(new Collision { collider = scene.character.collider, relativeVelocity = Vector3.right * 10, contacts = new[] { contact, contact } });
+
+		Portal entry = new GameObject("Entry", typeof(BoxCollider)).AddComponent<Portal>();
+		entry.m_destination = new GameObject("Exit portal").AddComponent<Portal>();
+		entry.m_destination.transform.position = new Vector3(50, 5, 0);
+		entry.m_destination.transform.rotation = Quaternion.Euler(0, 0, 90);
+		GameObject box = new GameObject("Box", typeof(Rigidbody), typeof(BoxCollider));
+		box.tag = "Box";
+		entry.OnTriggerEnter(box.collider);
+		Run.Frames(40);
+		Assert.False(flash);
+		Assert.Single(System.Array.FindAll(Object.FindObjectsOfType<Transform>(), t => t.name == "Splinters(Clone)"));
+		Assert.Equal(new Vector3(50, 5.1f, 0), box.transform.position);
+		Assert.DoesNotContain(Run.Log, l => l.StartsWith("Exception"));
+	}
+
+	[Fact]
 	public void DamageTakesShieldsThenHitpointsUntilDeathAndAResurrectRevives()
 	{
 		ChapterScene scene;
 		GameManager gm = StartZone(out scene);
 		gm.m_profile.shields = 1;
+		// the hearts show only for a while after damage
+		GameObject heart = GameObject.Find("UIScene/Panel Ingame/Hearts").transform.Find("Heart 01/Heart Sprite").gameObject;
+		Assert.False(heart.activeSelf);
 
 		scene.Touch("Spikes", "OnTriggerStay");
 		Assert.Equal(HitpointTarget.Shield, gm.lastHitpointTarget);
@@ -80,6 +135,7 @@ public class ZoneTests
 		scene.Touch("Spikes", "OnTriggerStay");
 		Assert.Equal(0, gm.m_profile.shields);
 		Run.Frames(20);
+		Assert.True(heart.activeSelf);
 		for (int i = 0; i < 3; i++)
 		{
 			scene.Touch("Spikes", "OnTriggerStay");
