@@ -320,12 +320,14 @@ public class CrystalSpline : PostGeneratorProcessor
 	{
 		base.ApplyFilter (staticProb);
 		
-		// When the easy, normal and hard types all match for base and end, the crystals already
-		// built are kept.
+		// When the easy, normal, hard and tournament types all match for base and end, the crystals
+		// already built are kept.
 		if(m_baseTypeEasy == m_baseTypeNormal
 		   && m_baseTypeEasy == m_baseTypeHard
+		   && m_baseTypeEasy == m_baseTypeTournament
 		   && m_endTypeEasy == m_endTypeNormal
-		   && m_endTypeEasy == m_endTypeHard) return;
+		   && m_endTypeEasy == m_endTypeHard
+		   && m_endTypeEasy == m_endTypeTournament) return;
 		
 		Generate(currentMapZone.difficulty, new CrystalInstantiator(IngameInstantate));
 	}
