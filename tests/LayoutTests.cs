@@ -31,6 +31,7 @@ public class LayoutTests
 		Run.Fresh();
 		// no camera sees the anchor's layer: it waits for one
 		UIAnchorEx anchor = new GameObject("Anchor").AddComponent<UIAnchorEx>();
+		anchor.transform.parent = new GameObject("Root").transform;
 		anchor.mReference = Widget("Reference", Vector3.zero);
 		anchor.UpdateNow();
 
