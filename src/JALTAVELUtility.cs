@@ -290,7 +290,7 @@ public class JALTAVELUtility
 		availLen --;
 		for(int i = 1; i < c - 1; i ++)
 		{
-			if(availLen > tokens[i].Length + 1)
+			if(availLen >= tokens[i].Length + 1)
 			{
 				resName = resName + tokens[i] + " ";
 				availLen -= tokens[i].Length + 1;
