@@ -132,7 +132,7 @@ public class JALTAVELUtility
 	/// </summary>
 	internal static Vector3 IntersectWithZPlane (Vector3 a, Vector3 b, int depth)
 	{
-		var da = (float)depth - a.z;
+		var da = depth - a.z;
 		var db = b.z - a.z;
 		// A line nearly parallel to the plane has no usable crossing, so a is returned as is.
 		if(Mathf.Abs(db) < 0.0001f)

@@ -35,7 +35,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		// The loop stops at the first button that is missing or destroyed, so
 		// m_chapterSelectorButtons stays a contiguous run starting at Chapter1. Buttons past the
 		// visible count are destroyed, except at index 9.
-		for (int i=0; i < MAX_DELTA_QUEUE; i++) {
+		for (int i=0; i < 10; i++) {
 			GameObject buttonObject = m_uiInstance.GetUIObject( "Chapter" + (i+1) );
 
 			// use the saved data to determine which buttons we're allowed to destroy
@@ -117,10 +117,10 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 			int snappedChapter = (int)Mathf.Round(snapX);
 
             // The index only counts as landed within a quarter chapter of a whole number and once
-            // momentum is below DELTA_DAMPEN. Otherwise -1 hides the stats while the pane slides.
+            // momentum is below 0.06. Otherwise -1 hides the stats while the pane slides.
             if( Mathf.Abs(snapX - snappedChapter) < 0.25f)
             {
-                if(Mathf.Abs(m_uiChapterSelectorScrollPane.currentMomentum.x) < DELTA_DAMPEN)
+                if(Mathf.Abs(m_uiChapterSelectorScrollPane.currentMomentum.x) < 0.06f)
                     targetChapter = snappedChapter;
                 else
                     targetChapter = -1;
@@ -276,14 +276,13 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		// No config options so just do a very basic hardcoded implementation
         int vol = profile.volumeMusic + dir;
         
-		// A directValue of 0 or more overrides the step. Any volume above MAX_DELTA_QUEUE wraps to
-		// 0.
+		// A directValue of 0 or more overrides the step. Any volume above 10 wraps to 0.
 		if(directValue >= 0)
 		{
 			vol = directValue;
 		}
         
-        if(vol > MAX_DELTA_QUEUE) 
+        if(vol > 10) 
           vol = 0;
 
         profile.volumeMusic = vol;
@@ -296,7 +295,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
     {
 		// No config options so just do a very basic hardcoded implementation
         int vol = profile.volumeSfxRaw + dir;
-        if(vol > MAX_DELTA_QUEUE) 
+        if(vol > 10) 
           vol = 0;
         
 		if(directValue >= 0)
@@ -369,7 +368,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
         // Odd rows are offset by half a column, which gives a staggered hex grid. Columns are 1.7
         // units apart and rows 1.4722425 units apart, with rows going down. Example: (2, 1) maps
         // to (4.25, -1.472).
-        return(new Vector3(1.7f*((float)x + (((y&1)==1)?0.5f:0.0f)), -1.4722425f*y));
+        return(new Vector3(1.7f*(x + (((y&1)==1)?0.5f:0.0f)), -1.4722425f*y));
 	}
 
 	void EnsureZoneSelectionUIBuilt()
@@ -542,7 +541,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		// Focus camera
 		if(nUnlocked > 0)
 		{
-			unlockCenter /= (float)nUnlocked;
+			unlockCenter /= nUnlocked;
 			m_targetCameraFocusPoint = WorldToMapCamera( unlockCenter );
 		}
         

@@ -5,8 +5,7 @@ using System.Collections.Generic;
 
 public partial class MenuSystem : JALTAVELMonoBehaviour {
   
-  private void ShowHealtProgressBars(bool reallyShow) {
-    bool show = reallyShow;
+  private void ShowHealthProgressBars(bool show) {
     int shieldTotal = profile.shields;
     int shieldCur = shieldTotal;
     int hitpointsTotal = character.hitpoints;
@@ -20,9 +19,9 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
       if (time > durationShields) {
         lostAlpha = 1f - (time - durationShields);
       }
-      // While lostAlpha stays above noiseWavelength, one extra slot is counted as present so the
+      // While lostAlpha stays above 0.1, one extra slot is counted as present so the
       // icon just lost stays visible and fades out instead of vanishing at once.
-      if (lostAlpha > noiseWavelength) {
+      if (lostAlpha > 0.1f) {
         shieldCur++;
       }
     }
@@ -30,19 +29,19 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
       if (time > durationHitpoints) {
         lostAlpha = 1f - (time - durationHitpoints);
       }
-      if (lostAlpha > noiseWavelength) {
+      if (lostAlpha > 0.1f) {
         hitpointsCur++;
       }
     }
     
-    // Exactly three indicator slots are read from m_ingameHearts; shields or hitpoints above three
-    // are not drawn.
-    for (int i = 0; i < 3; i++) {
+    // Exactly MAX_HEARTS indicator slots are read from m_ingameHearts; shields or hitpoints above
+    // that are not drawn.
+    for (int i = 0; i < MAX_HEARTS; i++) {
 			HeartShieldContainer container = m_ingameHearts[i];
       // SHIELDS
       bool shieldNowShow = show && i < shieldCur;
       if (shieldNowShow) {
-        ((Component)container.shield).gameObject.SetActive(true);
+        container.shield.gameObject.SetActive(true);
         // Only the extra slot added above (index shieldCur - 1 when shieldCur exceeds the real
         // total) gets the enlarge-and-fade treatment; every other shield is drawn fully opaque.
         if (shieldTotal < shieldCur && i == shieldCur - 1) {
@@ -55,12 +54,12 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
           container.shield.color = new Color(1f, 1f, 1f, 1f);
         }
       } else {
-        ((Component)container.shield).gameObject.SetActive(false);
+        container.shield.gameObject.SetActive(false);
       }
       // HEARTS
       bool heartNowShow = show && i < hitpointsCur;
       if (heartNowShow) {
-        ((Component)container.heart).gameObject.SetActive(true);
+        container.heart.gameObject.SetActive(true);
         bool lastHeart = (hitpointsCur == hitpointsTotal);
         // A heart pulses either when it is the extra one being faded out, or when exactly one real
         // hitpoint remains and nothing is being faded.
@@ -74,7 +73,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
           // Maps the folded range [-1, 0.5] onto [0, 1]: -1 gives 0, 0.5 gives 1, which feeds the
           // 1 to 1.2 scale lerp.
           pulseFunc = (pulseFunc + 1f) / 1.5f;
-          ((Component)container.heart).transform.parent.localScale = Vector3.one * (Mathf.Lerp(1f, 1.2f, pulseFunc));
+          container.heart.transform.parent.localScale = Vector3.one * (Mathf.Lerp(1f, 1.2f, pulseFunc));
           float alpha = Mathf.Clamp01((durationHitpoints - time) * 2f);
           // lastHeart is true only when no extra heart is being faded, so the pulsing last heart
           // stays fully opaque rather than fading.
@@ -86,7 +85,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
           container.heart.color = new Color(1f, 1f, 1f, 1f);
         }
       } else {
-        ((Component)container.heart).gameObject.SetActive(false);
+        container.heart.gameObject.SetActive(false);
       }
     }
   }
@@ -100,15 +99,15 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
       return;
     }
     // The GUI camera is looked up lazily on the first stride that yields profit, then reused.
-    if (!(bool)(UnityEngine.Object)uiCamera) {
+    if (!uiCamera) {
       uiCamera = NGUITools.FindCameraForLayer(LayerMask.NameToLayer("GUI"));
     }
-    Vector3 worldPos = ((Component)followingCamera).GetComponent<Camera>().WorldToViewportPoint(pos);
+    Vector3 worldPos = followingCamera.GetComponent<Camera>().WorldToViewportPoint(pos);
     worldPos.z = 0f;
     // Clamping to the viewport keeps the floating text inside the screen even when the stride
     // ended near or beyond an edge.
-    worldPos.x = Mathf.Clamp(worldPos.x, noiseWavelength, 0.9f);
-    worldPos.y = Mathf.Clamp(worldPos.y, noiseWavelength, 0.9f);
+    worldPos.x = Mathf.Clamp(worldPos.x, 0.1f, 0.9f);
+    worldPos.y = Mathf.Clamp(worldPos.y, 0.1f, 0.9f);
     Vector3 guiPos = uiCamera.ViewportToWorldPoint(worldPos);
     Transform tc = null;
     // Labels are pooled: the last cached one is reused, and a new prefab is instantiated only when
@@ -117,13 +116,13 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     if (cacheIndex > 0) {
       tc = m_crystalStrideCache[cacheIndex - 1];
       m_crystalStrideCache.RemoveAt(cacheIndex - 1);
-      ((Component)tc).gameObject.SetActive(true);
+      tc.gameObject.SetActive(true);
     } else {
-      tc = UnityEngine.Object.Instantiate(m_ingameAssets.m_crystalStridePrefab) as Transform;
+      tc = Instantiate(m_ingameAssets.m_crystalStridePrefab) as Transform;
     }
     tc.parent = m_uiIngame.transform;
     tc.position = guiPos;
-    UILabel label = ((Component)tc).GetComponent<UILabel>();
+    UILabel label = tc.GetComponent<UILabel>();
     string text = string.Empty;
     if (perfectStride) {
 			text += "PERFECT +" + profit + " sec";
@@ -153,10 +152,10 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     float timeNow = Time.time;
     // Drift speed is written for a 768-pixel-high screen and scaled by the actual height, so the
     // motion looks the same at any resolution.
-    Vector3 dir = (Vector3.up * 90f + Vector3.right * -30f) / 768f * (float)Screen.height;
+    Vector3 dir = (Vector3.up * 90f + Vector3.right * -30f) / 768f * Screen.height;
     float duration = 1f;
     Color col = text.color;
-    Transform t = ((Component)text).transform;
+    Transform t = text.transform;
     Vector3 pos = t.localPosition;
     while (true) {
       yield return null;
@@ -171,7 +170,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
         text.color = col;
       }
     }
-    ((Component)t).gameObject.SetActive(false);
+    t.gameObject.SetActive(false);
     m_crystalStrideCache.Add(t);
     yield return null;
   }
@@ -187,13 +186,13 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
   private IEnumerator ResurrectCounterFunc() {
     // A new counter is created on every call and destroyed 2 seconds after "GO!", about 4.4
     // seconds in all; overlapping calls produce overlapping counters.
-    Transform countCloner = UnityEngine.Object.Instantiate(m_ingameAssets.m_resurrectCounterPrefab) as Transform;
+    Transform countCloner = Instantiate(m_ingameAssets.m_resurrectCounterPrefab) as Transform;
     Vector3 origScale = countCloner.localScale;
     m_uiAlwaysOn.SetActive(true);
     countCloner.parent = m_uiAlwaysOn.transform;
     countCloner.localPosition = Vector3.forward * -20f;
     countCloner.localScale = origScale;
-    UILabel label = ((Component)countCloner).GetComponentInChildren<UILabel>();
+    UILabel label = countCloner.GetComponentInChildren<UILabel>();
     gameManager.PlayUISound(m_ingameAssets.m_soundResurrectCount);
     label.text = "3";
     yield return new WaitForSeconds(0.8f);
@@ -206,7 +205,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     gameManager.PlayUISound(m_ingameAssets.m_soundResurrectCountGO);
     label.text = "GO!";
     yield return new WaitForSeconds(2f);
-    UnityEngine.Object.Destroy(((Component)countCloner).gameObject);
+    Destroy(countCloner.gameObject);
   }
   
   private void BeginTutorialLogic(int phase) {
@@ -219,9 +218,9 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     if (phaseComplete == phase - 1) {
       // Any running tutorial coroutine is stopped by name. This works only because TutorialFunc is
       // started with the string overload.
-      base.StopCoroutine("TutorialFunc");
+      StopCoroutine("TutorialFunc");
       // The tutorial UI references are looked up once and then cached.
-      if ((UnityEngine.Object)m_uiTutorialPanel == (UnityEngine.Object)null) {
+      if (m_uiTutorialPanel == null) {
         m_uiTutorialPanel = m_uiInstance.GetUIObject("Panel Tutorial");
         m_tutorialHilight = m_uiInstance.GetUIObject("Tutorial Hilight");
         m_tutorialGroup = m_uiInstance.GetUIObject("Group Tutorial").transform;
@@ -238,8 +237,8 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
         break;
       case 2:
         MapHex hex = MapZoneToMapHex(currentChapterData.GetMapZone(1, 5, false));
-        if ((bool)(UnityEngine.Object)hex) {
-          m_tutorialHilightTargets.Add(((Component)hex.m_highlight).gameObject);
+        if (hex) {
+          m_tutorialHilightTargets.Add(hex.m_highlight.gameObject);
         }
         startTutorial = true;
         break;
@@ -249,12 +248,12 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
           startTutorial = true;
         }
         MapHex hex1 = MapZoneToMapHex(currentChapterData.GetMapZone(2, 4, false));
-        if ((bool)(UnityEngine.Object)hex1) {
-          m_tutorialHilightTargets.Add(((Component)hex1.m_highlight).gameObject);
+        if (hex1) {
+          m_tutorialHilightTargets.Add(hex1.m_highlight.gameObject);
         }
         MapHex hex2 = MapZoneToMapHex(currentChapterData.GetMapZone(2, 6, false));
-        if ((bool)(UnityEngine.Object)hex2) {
-          m_tutorialHilightTargets.Add(((Component)hex2.m_highlight).gameObject);
+        if (hex2) {
+          m_tutorialHilightTargets.Add(hex2.m_highlight.gameObject);
         }
         break;
       case 4:
@@ -269,8 +268,8 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
             continue;
           }
           MapHex zoneHex = MapZoneToMapHex(zone);
-          if ((bool)(UnityEngine.Object)zoneHex) {
-            m_tutorialHilightTargets.Add(((Component)zoneHex.m_highlight).gameObject);
+          if (zoneHex) {
+            m_tutorialHilightTargets.Add(zoneHex.m_highlight.gameObject);
           }
         }
         if (m_tutorialHilightTargets.Count > 0) {
@@ -290,8 +289,8 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
             continue;
           }
           MapHex zoneHex = MapZoneToMapHex(zone);
-          if ((bool)(UnityEngine.Object)zoneHex) {
-            m_tutorialHilightTargets.Add(((Component)zoneHex.m_highlight).gameObject);
+          if (zoneHex) {
+            m_tutorialHilightTargets.Add(zoneHex.m_highlight.gameObject);
           }
         }
         if (m_tutorialHilightTargets.Count >= 2) {
@@ -315,7 +314,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
   }
   
   private void HideTutorial() {
-    if ((bool)(UnityEngine.Object)m_uiTutorialPanel) {
+    if (m_uiTutorialPanel) {
       m_uiTutorialPanel.SetActive(false);
     }
     StopCoroutine("TutorialFunc");
@@ -333,28 +332,28 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     Transform box = m_tutorialHilight.transform.Find("Box");
     int guiLayer = LayerMask.NameToLayer("GUI");
     Camera camGUI = NGUITools.FindCameraForLayer(guiLayer);
-    Camera camMenu = ((Component)mainMenuCamera).camera;
+    Camera camMenu = mainMenuCamera.camera;
     Bounds boundsWorld = new Bounds();
     Bounds boundsRelative = new Bounds();
     float lastTimeSwitched = 0f;
     int currentIndex = -1;
     float popupScale = 0.2f;
     float popupVelocity = 1f;
-    ((Behaviour)m_tutorialText).enabled = false;
-    ((Behaviour)m_tutorialBorder).enabled = false;
+    m_tutorialText.enabled = false;
+    m_tutorialBorder.enabled = false;
     m_tutorialHilight.SetActive(false);
     m_tutorialGroup.localScale = Vector3.one;
-    ((Component)m_tutorialGroup).GetComponent<UIAnchorEx>().UpdateNow();
+    m_tutorialGroup.GetComponent<UIAnchorEx>().UpdateNow();
     // The text is enabled nearly transparent and left for two frames, which gives the layout time
     // to settle before the border is sized from it.
     yield return new WaitForSeconds(0.5f);
-    ((Behaviour)m_tutorialText).enabled = true;
+    m_tutorialText.enabled = true;
     m_tutorialText.color = new Color(0f, 0f, 0f, 0.01f);
     yield return null;
     yield return null;
 
-    ((Behaviour)m_tutorialBorder).enabled = true;
-    ((Component)m_tutorialBorder).GetComponent<UILayout>().UpdateNow();
+    m_tutorialBorder.enabled = true;
+    m_tutorialBorder.GetComponent<UILayout>().UpdateNow();
     m_tutorialGroup.localScale = Vector3.one * popupScale;
     m_tutorialText.color = Color.white;
     while (m_tutorialHilightTargets.Count > 0) {
@@ -366,7 +365,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
           currentIndex = (currentIndex + 1) % m_tutorialHilightTargets.Count;
           target = m_tutorialHilightTargets[currentIndex];
           // Destroyed targets are skipped one frame at a time.
-          if ((UnityEngine.Object)target == (UnityEngine.Object)null) {
+          if (target == null) {
             yield return null;
             continue;
           }
@@ -378,7 +377,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
       // After a null target is skipped on the very first pass, currentIndex is already 0, so this
       // read stays in range.
       target = m_tutorialHilightTargets[currentIndex];
-      if ((UnityEngine.Object)target == (UnityEngine.Object)null) {
+      if (target == null) {
         yield return null;
       } else {
         Vector3 wposGUI = Vector3.zero;
@@ -388,7 +387,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
           Vector3 wpos = target.transform.position;
           Vector3 vpos = camMenu.WorldToViewportPoint(wpos);
           wposGUI = camGUI.ViewportToWorldPoint(vpos);
-          box.localScale = Vector3.one * (float)Screen.height * noiseWavelength;
+          box.localScale = Vector3.one * Screen.height * 0.1f;
         } else {
           wposGUI = boundsWorld.center;
           Vector3 scale = boundsRelative.size;
@@ -514,7 +513,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
   }
   
   private IEnumerator PopupTestImpl() {
-    for (int i = 0; i < MAX_DELTA_QUEUE; i++) {
+    for (int i = 0; i < 10; i++) {
       AddPopupNotification("Test Popup #" + (i + 1) + "\nMULTILINE!");
       yield return new WaitForSeconds(7.5f);
     }

@@ -695,8 +695,8 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		List<GameObject> splashScreens = new List<GameObject>();
 		
 		// Splash screens are found by consecutive names "Splash0", "Splash1" and so on, and the
-		// search stops at the first gap. MAX_DELTA_QUEUE only caps how many are looked for.
-		for(int i=0;i<MAX_DELTA_QUEUE;i++)
+		// search stops at the first gap. At most ten are looked for.
+		for(int i=0;i<10;i++)
 		{
 			GameObject go = m_uiInstance.GetUIObject("Splash" + i);
 			
@@ -917,11 +917,11 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		
 		m_ingameButtonRecharge.SetActive(false);
 		
-		// There are exactly three heart and shield slots, found by the names "Heart 01" to "Heart
-		// 03".
-		m_ingameHearts = new HeartShieldContainer[3];
+		// There are exactly MAX_HEARTS heart and shield slots, found by the names "Heart 01" to
+		// "Heart 03".
+		m_ingameHearts = new HeartShieldContainer[MAX_HEARTS];
 		
-		for(int i=0;i<3;i++)
+		for(int i=0;i<MAX_HEARTS;i++)
 		{
 			HeartShieldContainer c = new HeartShieldContainer();
 			c.root = m_uiIngame.transform.Find(string.Format("Hearts/Heart {0:00}", i+1));

@@ -745,7 +745,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		m_ingameTextLevelCrystals.gameObject.SetActive(true);
 
 		bool show_lives = Time.time - gameManager.lastTimeTookDamage < 2f;
-		ShowHealtProgressBars(show_lives);
+		ShowHealthProgressBars(show_lives);
 		
 		//GOD MODE DEBUG
 		if (Input.GetKeyDown(KeyCode.G))

@@ -327,7 +327,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 			
 		case GameState.Running:
 			EnsureIngameUI();
-			ShowHealtProgressBars(false);
+			ShowHealthProgressBars(false);
 			ShowIngameUI();
 			break;
 			
@@ -392,9 +392,9 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 			EnsureShopUI();
 			m_uiShop.SetActive(true);
 			InitShopButtons();
-			// The shop highlight runs after a delay of noiseWavelength seconds rather than
+			// The shop highlight runs after a delay of 0.1 seconds rather than
 			// immediately.
-			Invoke("ShopHilightFunc", noiseWavelength);
+			Invoke("ShopHilightFunc", 0.1f);
 			gameManager.PlaySoundtrack(m_menuMusic);
 			break;
 			

@@ -37,10 +37,10 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
             // counts four times as much as the first. The result becomes the velocity the map
             // keeps after release.
             float sumWeights = 0;
-            int num = m_deltaQueue.Count;
+            int count = m_deltaQueue.Count;
             Vector2[] elms = m_deltaQueue.ToArray();
-            for(int i=0; i<num; ++i) {
-                float weight = (float)(i+1) / (float)num;
+            for(int i=0; i<count; ++i) {
+                float weight = (float)(i+1) / count;
                 delta += elms[i] * weight;
                 sumWeights += weight;
             }
@@ -563,7 +563,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
             for(int i=0; i<3; ++i) {
                 Objective objective = mz.objectives[i];
                 ObjectiveContainer oc = m_zoneCompleteObjective[i];
-                TweenColor.Begin(oc.label.gameObject, noiseWavelength, colorFull);
+                TweenColor.Begin(oc.label.gameObject, 0.1f, colorFull);
 
 
                 if(!m_zoneCompleteSkipped) {
@@ -630,7 +630,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
                 // A bonus is given only for stars first earned in this run, not for ones already
                 // owned.
                 if(!wasCompleted && nowCompleted) {
-                    if((bool)m_ingameAssets.m_levelCompleteStarParticles) {
+                    if(m_ingameAssets.m_levelCompleteStarParticles) {
                         UpdateStar(i, m_ingameAssets.m_levelCompleteStarParticles);
                     }
 

@@ -171,7 +171,7 @@ public class Shop : JALTAVELMonoBehaviour {
 		shop.GetChargeLevel(id, out current, out max);
 		
 		// When the charge is already full this is 0, so the recharge is free.
-		int charges = (int) (max - current);
+		int charges = max - current;
 		
 		return charges * cost;
 	}

@@ -65,13 +65,13 @@ public class UIResoScaler : UIAnchorBase {
         // width 800 against 1024 gives 0.78125.
         if(m_minWidth > 0 && refScreenWidth < m_minWidth)
         {
-            scaleAmount = Mathf.Min(scaleAmount, (float)refScreenWidth / (float)m_minWidth);
+            scaleAmount = Mathf.Min(scaleAmount, (float)refScreenWidth / m_minWidth);
             primaryEnabled = true;
         }
 
         if(m_minHeight > 0 && refScreenHeight < m_minHeight)
         {
-            scaleAmount = Mathf.Min(scaleAmount, (float)refScreenHeight / (float)m_minHeight);
+            scaleAmount = Mathf.Min(scaleAmount, (float)refScreenHeight / m_minHeight);
             primaryEnabled =  true;
         }
 
