@@ -38,7 +38,7 @@ public partial class GameManager : MonoBehaviour
 		m_uiSource = gameObject.AddComponent<AudioSource>();
 		m_uiLoopSource = gameObject.AddComponent<AudioSource>();
 		m_uiLoopSource.loop = true;
-		RefershVolumeLevels();
+		RefreshVolumeLevels();
 	}
 
 	//-----------------------------------------------------------------------------
@@ -76,7 +76,7 @@ public partial class GameManager : MonoBehaviour
 		}
 	}
 
-	public void RefershVolumeLevels()
+	public void RefreshVolumeLevels()
 	{
 		m_musicSource.volume = m_profile.intensityMusic;
 		m_uiSource.volume = m_profile.volumeSfx;
@@ -214,7 +214,7 @@ public partial class GameManager : MonoBehaviour
 		m_profile.ResetAll();
 		UnlockChapter(1);
 		m_profile.SaveProfile();
-		RefershVolumeLevels();
+		RefreshVolumeLevels();
 		NotifyGotoMainMenu();
 	}
 
@@ -236,7 +236,7 @@ public partial class GameManager : MonoBehaviour
 		m_profile = new Profile();
 		UnlockChapter(1);
 		m_profile.SaveProfile();
-		RefershVolumeLevels();
+		RefreshVolumeLevels();
 	}
 
 	public void NotifyResetStats()

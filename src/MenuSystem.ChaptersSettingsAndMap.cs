@@ -286,7 +286,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
           vol = 0;
 
         profile.volumeMusic = vol;
-        gameManager.RefershVolumeLevels();
+        gameManager.RefreshVolumeLevels();
         
         m_settingsButtonMusic.text = locale.GetText("ID_SETTINGS_MUSIC", vol);
     }
@@ -305,7 +305,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		
 		int oldVol = profile.volumeSfxRaw;
         profile.volumeSfxRaw = vol;
-        gameManager.RefershVolumeLevels();
+        gameManager.RefreshVolumeLevels();
         
         m_settingsButtonSFX.text = locale.GetText("ID_SETTINGS_SFX", vol);
 
@@ -399,7 +399,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 	void ResetZone()
 	{
 		gameManager.ResetChapterProgress();
-		RebuilZoneSelectionUI();
+		RebuildZoneSelectionUI();
 		RefreshZoneSelectionUI(true);
         HilightMarkerPos(true);
     }
@@ -412,11 +412,11 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 			zs.level = ZoneStateLevel.Completed;
 			zs.time = Mathf.Max(zs.time, 15.0f);
 			profile.SetZoneState( zs );
-			RebuilZoneSelectionUI();
+			RebuildZoneSelectionUI();
 		}
 	}
 
-	void RebuilZoneSelectionUI()
+	void RebuildZoneSelectionUI()
 	{
 		// Make sure all ui elements are initialized
 		EnsureZoneSelectionUIBuilt();

@@ -400,7 +400,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 				// Row objects are reused by index across refreshes and new ones are only cloned
 				// once the list runs out, so repeated updates do not pile up copies of the
 				// template.
-				bool createNew = count >= m_endlessLeaderboarItems.Count;
+				bool createNew = count >= m_endlessLeaderboardItems.Count;
 				
 				if(createNew)
 				{
@@ -413,7 +413,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 				}
 				else
 				{
-					copy = m_endlessLeaderboarItems[count];
+					copy = m_endlessLeaderboardItems[count];
 				}
 				count++;
 				
@@ -455,19 +455,19 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 				
 				if(createNew)
 				{
-					m_endlessLeaderboarItems.Add(copy);
+					m_endlessLeaderboardItems.Add(copy);
 				}
 			}
 			
 			// Surplus rows from a longer earlier list are destroyed and trimmed, so the
 			// reuse-by-index rule keeps holding on the next refresh.
-			if(m_endlessLeaderboarItems.Count > count)
+			if(m_endlessLeaderboardItems.Count > count)
 			{
-				for(int i=count;i<m_endlessLeaderboarItems.Count;i++)
+				for(int i=count;i<m_endlessLeaderboardItems.Count;i++)
 				{
-					Destroy(m_endlessLeaderboarItems[i].gameObject);
+					Destroy(m_endlessLeaderboardItems[i].gameObject);
 				}
-				m_endlessLeaderboarItems.RemoveRange(count, m_endlessLeaderboarItems.Count - count);
+				m_endlessLeaderboardItems.RemoveRange(count, m_endlessLeaderboardItems.Count - count);
 				needsToLayout = true;
 			}
 			if(injectedEntry != null)

@@ -298,7 +298,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 		
 			EnsureZoneSelectionUIBuilt();
 			m_uiZoneSelection.SetActive(true);
-			RebuilZoneSelectionUI();
+			RebuildZoneSelectionUI();
 			RefreshZoneSelectionUI(true);
 			
 			if(gameState != GameState.ZoneSelection_ChapterComplete)
@@ -905,13 +905,13 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 			
 		case "DevResetZones":
 			gameManager.ResetChapterProgress();
-			RebuilZoneSelectionUI();
+			RebuildZoneSelectionUI();
 			RefreshZoneSelectionUI(true);
 			break;
 			
 		case "DevUnlockZones":
 			gameManager.UnlockChapterProgress();
-			RebuilZoneSelectionUI();
+			RebuildZoneSelectionUI();
 			RefreshZoneSelectionUI(true);
 			break;
 			

@@ -245,7 +245,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     void UnlockZone() {
         if(m_selectedMapZone == null || !gameManager.UnlockZone(m_selectedMapZone))
             return;
-        RebuilZoneSelectionUI();
+        RebuildZoneSelectionUI();
         HilightZone(MapZoneToMapHex(m_selectedMapZone));
     }
 

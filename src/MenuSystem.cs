@@ -204,7 +204,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     protected float             m_lastTimeLostObjective         = 0;
     protected float             m_lastTimeCheckedObjectives     = 0;
     protected bool              m_zoneCompleteSkipped           = false;
-    protected List< Transform > m_endlessLeaderboarItems        = new List< Transform >();
+    protected List< Transform > m_endlessLeaderboardItems       = new List< Transform >();
     protected List< InviteEntry > m_endlessInviteItems          = new List< InviteEntry >();
     protected int               m_devButtonHax;
     
@@ -214,7 +214,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     /// </summary>
     protected float             m_lastTimeShowedInterstitial    = -1000;
     protected float             m_lastTimeShowedInterstitial2   = -1000;
-    protected float             m_lastTimeBlockedInsterstitial  = -120;
+    protected float             m_lastTimeBlockedInterstitial   = -120;
     
     protected UILabel           m_textLoading;
     
@@ -232,7 +232,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     /// Restarts the 120-second window in which MaybeShowInterstitials shows nothing.
     /// </summary>
     public void BlockInterstitials() {
-        m_lastTimeBlockedInsterstitial = Time.realtimeSinceStartup;
+        m_lastTimeBlockedInterstitial = Time.realtimeSinceStartup;
     }
     
     public MapMenuAssets mapMenuAssets {
@@ -342,7 +342,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
         
         // Any call to BlockInterstitials suppresses interstitials for 120 seconds of real time.
         // The field starts at -120, so nothing is blocked at launch.
-        if (Time.realtimeSinceStartup - m_lastTimeBlockedInsterstitial < 120)
+        if (Time.realtimeSinceStartup - m_lastTimeBlockedInterstitial < 120)
             return;
         
         // The -1000 starting values make both intervals large on the first call, so neither slot

@@ -26,7 +26,7 @@ public class SoundTests
 		Assert.True(source.loop && source.isPlaying);
 		Assert.Same(scene.character.transform, source.transform.parent);
 		gm.m_profile.volumeSfxRaw = 3;
-		gm.RefershVolumeLevels();
+		gm.RefreshVolumeLevels();
 		Assert.Equal(0.15f, source.volume, 3);
 		gm.PlayEndSound(crane, ref source, "Crane", null);
 		Assert.False(source.isPlaying);

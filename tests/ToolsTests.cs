@@ -38,7 +38,7 @@ public class ToolsTests
 		Run.Click("DevFreeze");
 		Assert.Equal(1f, Time.timeScale);
 		gm.m_profile.volumeMusic = 1;
-		gm.RefershVolumeLevels();
+		gm.RefreshVolumeLevels();
 		Run.Click("DevResetProfile");
 		Assert.Equal(0, gm.m_profile.crystals);
 		Assert.Equal(gm.m_profile.intensityMusic, gm.GetComponents<AudioSource>()[0].volume);
