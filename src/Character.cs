@@ -438,7 +438,7 @@ public class Character : BaseObject
 		// RunGlow is left out of tinting.
 		Renderer[] meshRens = m_Mesh.GetComponentsInChildren<Renderer>();
 		m_materialsBody = new List<Material>();
-		Dictionary<Material, Material> ditionary = new Dictionary<Material, Material>();
+		Dictionary<Material, Material> clones = new Dictionary<Material, Material>();
 		foreach (Renderer ren in meshRens)
 		{
 			Material[] mats = ren.sharedMaterials;
@@ -449,10 +449,10 @@ public class Character : BaseObject
 					continue;
 				
 				Material matNew;
-				if (!ditionary.TryGetValue(matOld, out matNew))
+				if (!clones.TryGetValue(matOld, out matNew))
 				{
 					matNew = new Material(matOld);
-					ditionary[matOld] = matNew;
+					clones[matOld] = matNew;
 				}
 		
 				if(!m_materialsBody.Contains(matNew))
@@ -720,7 +720,7 @@ public class Character : BaseObject
 
 			// Maps level 1..max to 0..1 across the magnet range. Example: level 3 of 5 gives 0.5.
 			// A max level of 1 would divide by zero.
-			float percent = (float)(level - 1) / (float)(profile.GetCrystalMagnetLevelMax() - 1);
+			float percent = (float)(level - 1) / (profile.GetCrystalMagnetLevelMax() - 1);
 			float magnetRange = Mathf.Lerp(gameData.m_crystalMagnetRangeMin, gameData.m_crystalMagnetRangeMax, percent);
 			
 			// Pull in magnetizable things nearby

@@ -15,8 +15,7 @@ public class Collectible : JALTAVELMonoBehaviour {
 		if (other.gameObject.tag == "Player")
 		{
 			gameManager.NotifyCollectibleCollected(this);
-			// The probability is boxed as object, so the event handler receives it untyped.
-			gameManager.NotifyEvent("PlayCharacterHappy", (object)m_CharacterVOProbability);
+			gameManager.NotifyEvent("PlayCharacterHappy", m_CharacterVOProbability);
 		}
 	}
 	

@@ -151,8 +151,8 @@ public class CrystalSpline : PostGeneratorProcessor
 		Vector3 offset = transform.position;
 		for (int seg = 0; seg < numSegments; seg ++)
 		{
-			float start = (float)seg / (float)numSegments;
-			float end = (float)(seg+1) / (float)numSegments;
+			float start = (float)seg / numSegments;
+			float end = (float)(seg+1) / numSegments;
 			Vector3 startPos = eval(start) + offset;
 			Vector3 endPos = eval(end) + offset;
 			
@@ -215,7 +215,7 @@ public class CrystalSpline : PostGeneratorProcessor
 		return TypeToPrefab(m_endTypeHard);
 	}
 	
-	private Transform IngameInstantate (Transform prefab, CrystalSpline spline, Vector3 pos)
+	private Transform IngameInstantiate (Transform prefab, CrystalSpline spline, Vector3 pos)
 	{
 		// When a spline is given, the prefab must carry a Crystal component.
 		var res = (Instantiate(prefab, pos, Quaternion.identity) as Transform);
@@ -250,7 +250,7 @@ public class CrystalSpline : PostGeneratorProcessor
 		// Arc length is estimated from 128 chords.
 		for (int i = 0; i <= smoothness; i ++)
 		{
-			float a = (float)i / (float)smoothness;
+			float a = (float)i / smoothness;
 			Vector3 p = eval (a);
 			if(i >= 1)
 			{
@@ -272,7 +272,7 @@ public class CrystalSpline : PostGeneratorProcessor
 		int c = 0;
 		for (int i = 0; i <= smoothness; i ++)
 		{
-			float a = (float)i / (float)smoothness;
+			float a = (float)i / smoothness;
 			Vector3 p = eval (a);
 			float newDist = 0;
 			float oldRemainder = remainder;
@@ -329,7 +329,7 @@ public class CrystalSpline : PostGeneratorProcessor
 		   && m_endTypeEasy == m_endTypeHard
 		   && m_endTypeEasy == m_endTypeTournament) return;
 		
-		Generate(currentMapZone.difficulty, new CrystalInstantiator(IngameInstantate));
+		Generate(currentMapZone.difficulty, new CrystalInstantiator(IngameInstantiate));
 	}
 
 }

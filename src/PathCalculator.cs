@@ -298,7 +298,7 @@ public class PathCalculator
         {
             MapZone mz = queue.Dequeue();
 
-            path = GetNeightbors(mz, cd);
+            path = GetNeighbours(mz, cd);
 
             // A zone's cost counts when leaving it, so the path length covers the start but not
             // the end; the end's cost goes to endLen.
@@ -343,7 +343,7 @@ public class PathCalculator
         return path;
     }
 
-    private static List<MapZone> GetNeightbors(MapZone mz, ChapterData cd)
+    private static List<MapZone> GetNeighbours(MapZone mz, ChapterData cd)
     {
         int y = mz.y;
         int x = mz.x;

@@ -13,7 +13,7 @@ public class SimpleRandom
 		{
 			int x = randomPositive();
 			// Scales the 31-bit value by 2^31 to give a value from 0 up to 1.
-			return x / (float)(int.MaxValue + 1.0f);
+			return x / (int.MaxValue + 1.0f);
 		}
 	}
 
