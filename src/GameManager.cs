@@ -77,8 +77,8 @@ public partial class GameManager : MonoBehaviour
 	// fade: 1 is the scene fully shown, 0 is black; fadeDir moves it and returns to 0 when done
 	public float fadeAlpha = 1;
 	public int fadeDir = 0;
-	float m_fadeOutTime = 0.25f;
-	float m_fadeInTime = 0.25f;
+	float m_fadeOutTime = DEFAULT_FADE_TIME;
+	float m_fadeInTime = DEFAULT_FADE_TIME;
 	const float DEFAULT_FADE_TIME = 0.25f;
 
 	public static GameManager instance
