@@ -74,7 +74,7 @@ public class ChapterGenerator {
 		// numbered from 1.
 		int randomIndex = SimpleRandom.valueInt % gd.GetVisibleChapterCount();
 
-		ChapterData cd = gd.GetChapterData_(randomIndex + 1);
+		ChapterData cd = gd.GetChapterData(randomIndex + 1);
 
 		List<string> zoneIds = cd.GetZoneIds();
 

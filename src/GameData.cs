@@ -68,21 +68,21 @@ public class GameData : ScriptableObject
 
 	public int				m_visibleChapters = 4;
 
-    internal ChapterData GetChapterData_(string p)
+    internal ChapterData GetChapterData(string name)
     {
         foreach (ChapterData cd in m_chapterData)
         {
-            if (cd.name == p)
+            if (cd.name == name)
                 return cd;
         }
         
         return null;
     }
 
-    internal ChapterData GetChapterData_(int chap)
+    internal ChapterData GetChapterData(int chap)
     {
 
-        return GetChapterData_("Chapter" + chap);
+        return GetChapterData("Chapter" + chap);
 
     }
 
@@ -95,7 +95,7 @@ public class GameData : ScriptableObject
     {
         for (int i = 1; i <= 10; i++)
         {
-            if (GetChapterData_("Chapter" + i) == null)
+            if (GetChapterData("Chapter" + i) == null)
                 return i - 1;
         }
         return 10;

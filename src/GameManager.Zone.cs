@@ -44,7 +44,7 @@ public partial class GameManager : MonoBehaviour
 
 	public ChapterData GetChapterData(int chapter)
 	{
-		return m_gameData.GetChapterData_(chapter);
+		return m_gameData.GetChapterData(chapter);
 	}
 
 	/// <summary>

@@ -179,7 +179,7 @@ public partial class MenuSystem : JALTAVELMonoBehaviour
 						UILabel labelTime = m_uiChapterSelectorStats.transform.Find("Content/Time").GetComponent<UILabel>();
 						UILabel labelParTime = m_uiChapterSelectorStats.transform.Find("Content/Par Time").GetComponent<UILabel>();
 						UILabel labelFriendTime = m_uiChapterSelectorStats.transform.Find("Content/Friend Time").GetComponent<UILabel>();
-						ChapterData cd = gameData.GetChapterData_( m_chapterSelectionCurrentChapter +1 );
+						ChapterData cd = gameData.GetChapterData( m_chapterSelectionCurrentChapter +1 );
 
 						int stars, maxStars;
 						gameManager.GetChapterStars( m_chapterSelectionCurrentChapter +1, out stars, out maxStars);

@@ -1246,7 +1246,7 @@ public class Profile
 		{
 			// Chapters are numbered from 1, so loop index 0 is chapter 1.
 			int chapter = cid+1;
-			ChapterData cd = gameData.GetChapterData_ (chapter);
+			ChapterData cd = gameData.GetChapterData (chapter);
 
 			if(cd==null) continue;
 
