@@ -186,14 +186,14 @@ public class DebugMenu : JALTAVELMonoBehaviour
 	/// </summary>
 	public static string GetTimeStamp()
 	{
-		string ret = System.String.Empty;
-		System.DateTime now = System.DateTime.Now;
-		ret += System.String.Empty + now.Year;
-		ret += now.Month > 9 ? System.String.Empty + now.Month : "0" + now.Month;
-		ret += now.Day > 9 ? System.String.Empty + now.Day : "0" + now.Day;
-		ret += now.Hour > 9 ? System.String.Empty + now.Hour : "0" + now.Hour;
-		ret += now.Minute > 9 ? System.String.Empty + now.Minute : "0" + now.Minute;
-		ret += now.Second > 9 ? System.String.Empty + now.Second : "0" + now.Second;
+		string ret = string.Empty;
+		DateTime now = DateTime.Now;
+		ret += now.Year;
+		ret += now.Month > 9 ? now.Month.ToString() : "0" + now.Month;
+		ret += now.Day > 9 ? now.Day.ToString() : "0" + now.Day;
+		ret += now.Hour > 9 ? now.Hour.ToString() : "0" + now.Hour;
+		ret += now.Minute > 9 ? now.Minute.ToString() : "0" + now.Minute;
+		ret += now.Second > 9 ? now.Second.ToString() : "0" + now.Second;
 		return ret;
 	}
 

@@ -81,7 +81,7 @@ public abstract class UIAnchorBase : MonoBehaviour
             // search is not repeated on later calls.
             scaleMultiplier = 1f;
             UIAtlas atlas = null;
-            UISprite widget = base.gameObject.GetComponentInChildren<UISprite>();
+            UISprite widget = gameObject.GetComponentInChildren<UISprite>();
             if (widget)
             {
                 atlas = widget.atlas;
@@ -92,7 +92,7 @@ public abstract class UIAnchorBase : MonoBehaviour
             }
             else
             {
-                UILabel label = base.gameObject.GetComponentInChildren<UILabel>();
+                UILabel label = gameObject.GetComponentInChildren<UILabel>();
                 if (label && label.font)
                 {
                     scaleMultiplier = label.font.scaleMultiplier;

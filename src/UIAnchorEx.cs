@@ -50,33 +50,33 @@ public class UIAnchorEx : UIAnchorBase
 
     void Start()
     {
-        this.m_updateNow = true;
+        m_updateNow = true;
     }
 
     void OnEnable()
     {
         mIsWindows = Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.WindowsWebPlayer;
-        if (this.uiCamera == null)
+        if (uiCamera == null)
         {
-            this.uiCamera = NGUITools.FindCameraForLayer(base.gameObject.layer);
+            uiCamera = NGUITools.FindCameraForLayer(gameObject.layer);
         }
         
         if(!m_updateOnlyOnAwake)
         {
-            this.m_updateNow = true;
+            m_updateNow = true;
         }
         mParent = transform.parent;
     }
 
     public override void Update()
     {
-        if(!this.enabled)
+        if(!enabled)
         {
             return;
         }
 
         // Outside play mode this runs every frame, so the layout follows edits in the editor.
-        if (!this.m_updateNow && !this.m_updateAlways && Application.isPlaying)
+        if (!m_updateNow && !m_updateAlways && Application.isPlaying)
         {
             return;
         }
@@ -84,45 +84,45 @@ public class UIAnchorEx : UIAnchorBase
         // The flag is cleared and the frame recorded before dependencies are updated. If a
         // dependency leads back to this anchor, it sees itself as already updated and does not
         // recurse.
-        this.m_updateNow = false;
+        m_updateNow = false;
         m_lastFrameUpdated = Time.frameCount;
 
         // With m_updateAlways, dependencies are not forced first and update in their own Update.
         if (m_updateAlways == false)
         {
-            if (this.mReference || m_extraDependencies != null)
+            if (mReference || m_extraDependencies != null)
             {
-                UIAnchorBase.EnsureAnchorsUpdated(this.mReference, m_extraDependencies);
+                UIAnchorBase.EnsureAnchorsUpdated(mReference, m_extraDependencies);
             }
         }
 
-        if (!this.mTrans)
+        if (!mTrans)
         {
-            this.mTrans = base.transform;
+            mTrans = transform;
         }
-        if (!this.mParent)
+        if (!mParent)
         {
-            this.mParent = this.mTrans.parent;
+            mParent = mTrans.parent;
         }
-        if (this.uiCamera == null)
+        if (uiCamera == null)
         {
-            this.uiCamera = NGUITools.FindCameraForLayer(base.gameObject.layer);
+            uiCamera = NGUITools.FindCameraForLayer(gameObject.layer);
         }
 
         // The screen offset and the edges without a reference are measured through the camera.
-        if (this.uiCamera)
+        if (uiCamera)
         {
-            if (this.mTrans)
+            if (mTrans)
             {
-                Vector3 upperRightWorld = this.uiCamera.ViewportToWorldPoint(Vector3.one);
-                Vector3 lowerLeftWorld = this.uiCamera.ViewportToWorldPoint(Vector3.zero);
+                Vector3 upperRightWorld = uiCamera.ViewportToWorldPoint(Vector3.one);
+                Vector3 lowerLeftWorld = uiCamera.ViewportToWorldPoint(Vector3.zero);
 
 
                 Vector3 referenceBoundsLow = lowerLeftWorld;
                 Vector3 referenceBoundsHigh = upperRightWorld;
-                if (this.mReference)
+                if (mReference)
                 {
-                    Bounds referenceBounds = this.m_UseColliderBoundsFromReference ? this.mReference.collider.bounds : NGUIMath.CalculateAbsoluteWidgetBounds(this.mReference);
+                    Bounds referenceBounds = m_UseColliderBoundsFromReference ? mReference.collider.bounds : NGUIMath.CalculateAbsoluteWidgetBounds(mReference);
                     referenceBoundsLow = referenceBounds.center - referenceBounds.extents;
                     referenceBoundsHigh = referenceBounds.center + referenceBounds.extents;
                 }
@@ -142,7 +142,7 @@ public class UIAnchorEx : UIAnchorBase
                 newPosition += new Vector3(referenceHalfDifference.x * relativeOffset.x, referenceHalfDifference.y * relativeOffset.y, 0f);
 
 
-                Bounds selfWidgetBounds = this.m_UseColliderBoundsFromSelf ? this.collider.bounds : NGUIMath.CalculateAbsoluteWidgetBounds(this.mTrans);
+                Bounds selfWidgetBounds = m_UseColliderBoundsFromSelf ? collider.bounds : NGUIMath.CalculateAbsoluteWidgetBounds(mTrans);
                 Vector3 userOffset = Vector3.zero;
                 // This pulls this element in by its own half-extents. At edge 200 with extents.x
                 // 50 and relativeOffsetSelf.x 1, x becomes 150.
@@ -175,25 +175,25 @@ public class UIAnchorEx : UIAnchorBase
                 newPosition.x = Mathf.Round(newPosition.x);
                 newPosition.y = Mathf.Round(newPosition.y);
                 // The half-pixel shift is added after rounding and only on Windows platforms.
-                if (this.halfPixelOffset && mIsWindows)
+                if (halfPixelOffset && mIsWindows)
                 {
                     newPosition.x += 0.5f;
                     newPosition.y += 0.5f;
                 }
 
-                if (!this.m_affectHorizontal)
+                if (!m_affectHorizontal)
                 {
                     newPosition.x = referenceCenter.x;
                 }
-                if (!this.m_affectVertical)
+                if (!m_affectVertical)
                 {
                     newPosition.y = referenceCenter.y;
                 }
 
                 // The transform is written only when the position actually differs.
-                if (this.mTrans.localPosition != newPosition)
+                if (mTrans.localPosition != newPosition)
                 {
-                    this.mTrans.localPosition = newPosition;
+                    mTrans.localPosition = newPosition;
                 }
             }
         }

@@ -71,7 +71,7 @@ public class UILayout : UIAnchorBase
 
   void Start()
   {
-    base.m_updateNow = true;
+    m_updateNow = true;
   }
 
   void OnEnable()
@@ -83,7 +83,7 @@ public class UILayout : UIAnchorBase
 
     if (!m_updateOnlyOnAwake)
     {
-      base.m_updateNow = true;
+      m_updateNow = true;
     }
   }
 
