@@ -102,13 +102,13 @@ public partial class MenuSystem : JALTAVELMonoBehaviour {
     if (!uiCamera) {
       uiCamera = NGUITools.FindCameraForLayer(LayerMask.NameToLayer("GUI"));
     }
-    Vector3 worldPos = followingCamera.GetComponent<Camera>().WorldToViewportPoint(pos);
-    worldPos.z = 0f;
+    Vector3 viewportPos = followingCamera.GetComponent<Camera>().WorldToViewportPoint(pos);
+    viewportPos.z = 0f;
     // Clamping to the viewport keeps the floating text inside the screen even when the stride
     // ended near or beyond an edge.
-    worldPos.x = Mathf.Clamp(worldPos.x, 0.1f, 0.9f);
-    worldPos.y = Mathf.Clamp(worldPos.y, 0.1f, 0.9f);
-    Vector3 guiPos = uiCamera.ViewportToWorldPoint(worldPos);
+    viewportPos.x = Mathf.Clamp(viewportPos.x, 0.1f, 0.9f);
+    viewportPos.y = Mathf.Clamp(viewportPos.y, 0.1f, 0.9f);
+    Vector3 guiPos = uiCamera.ViewportToWorldPoint(viewportPos);
     Transform tc = null;
     // Labels are pooled: the last cached one is reused, and a new prefab is instantiated only when
     // the pool is empty. AnimStrideText returns each label to this pool.
